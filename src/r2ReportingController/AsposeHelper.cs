@@ -9,6 +9,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 
 using Aspose.Words;
+using Document = Aspose.Words.Document;
 using r2AsposeProxy;
 
 using r2Common;

@@ -1,5 +1,5 @@
 namespace r2ReportingController.Controls {
-    using Velneto.RISr2.Datastore.WebReference.AutoText;
+    using static Velneto.RISr2.Datastore.WebReference.AutoText;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -6,10 +6,9 @@ using Velneto.RISr2.ReportingController;
 using Velneto.RISr2.r2Common.Controls;
 using Velneto.RISr2.r2Common.Event_Handlers;
 using Velneto.RISr2.r2Common.Event_Handlers.EventHandlers;
-using Velneto.RISr2.r2Common.Fields;
+using r2Common.Fields;
 using Velneto.RISr2.r2Common.Utils;
-using r2ReportingController.WordProxy;
-using r2ReportingController.WordProxyInf;
+using WordProxyInf;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -261,7 +260,7 @@ namespace r2ReportingController.Controls
           ReflectionHelper.ClearControlsWithDispose(tvFieldList.Nodes);
           // A missing map is replaced by an empty one, which yields an empty tree rather than an
           // error.
-          if (_Wp.DocumentMap == null) _Wp.DocumentMap = new Velneto.RISr2.r2Common.Fields.DocumentMap();
+          if (_Wp.DocumentMap == null) _Wp.DocumentMap = new DocumentMap();
           List<Field> fields = _ShowOnlyEditableFields ? _Wp.DocumentMap.AllEditableFields : _Wp.DocumentMap.Fields;
           foreach (Field field in fields)
           {

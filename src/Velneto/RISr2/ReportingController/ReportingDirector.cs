@@ -33,6 +33,7 @@ using Velneto.RISr2.Lib.util;
 using Velneto.RISr2.r2Common.Event_Handlers.EventHandlers;
 using Velneto.RISr2.r2Lib.util;
 using Velneto.RISr2.UI.Main_Components.DataWindowViewers;
+using Velneto.RISr2.DataWindow.DataWindowBase;
 using WordProxyInf;
 
 #pragma warning disable 0169

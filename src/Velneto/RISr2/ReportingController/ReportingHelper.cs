@@ -8,6 +8,7 @@ using System.Data;
 using Velneto.RISr2.r2Common;
 using Velneto.RISr2.r2Common.Controls;
 using Velneto.RISr2.r2Common.Event_Handlers;
+using EventHandlers = Velneto.RISr2.r2Common.Event_Handlers.EventHandlers;
 using Velneto.RISr2.r2Common.Utils;
 using Velneto.RISr2.r2Common.Login;
 using Velneto.RISr2.r2Common.ControlIntercept;
@@ -19,9 +20,8 @@ using Velneto.RISr2.DictationControl;
 
 using Velneto.RISr2.UI.Main_Components.DataWindowViewers;
 
-using Velneto.RISr2.r2ReportingController.Controls;
+using r2ReportingController.Controls;
 
-using Velneto.RISr2.r2Preferences;
 using Velneto.RISr2.r2SmControl;
 using Velneto.RISr2.DataWindow.DataWindowBase;
 using System.Collections.Generic;
@@ -267,7 +267,7 @@ namespace Velneto.RISr2.ReportingController
             }
         }
 
-        public Controls.DecisionTree DecisionTree
+        public r2ReportingController.Controls.DecisionTree DecisionTree
         {
             get
             {
@@ -1347,11 +1347,11 @@ namespace Velneto.RISr2.ReportingController
             this.splitContainer2 = new System.Windows.Forms.SplitContainer();
             this.TabAnswer = new System.Windows.Forms.TabControl();
             this.tabPageDecisionTree = new System.Windows.Forms.TabPage();
-            this.decisionTree1 = new Velneto.RISr2.r2ReportingController.Controls.DecisionTree();
+            this.decisionTree1 = new r2ReportingController.Controls.DecisionTree();
             this.tabPageAutoText = new System.Windows.Forms.TabPage();
             this.ultraExpandableGroupBox2 = new Infragistics.Win.Misc.UltraExpandableGroupBox();
             this.ultraExpandableGroupBoxPanel8 = new Infragistics.Win.Misc.UltraExpandableGroupBoxPanel();
-            this.rptTemplateSelect1 = new Velneto.RISr2.r2ReportingController.Controls.RPTTemplateSelect();
+            this.rptTemplateSelect1 = new r2ReportingController.Controls.RPTTemplateSelect();
             this.ultraExpandableGroupBox4 = new Infragistics.Win.Misc.UltraExpandableGroupBox();
             this.ultraExpandableGroupBoxPanel4 = new Infragistics.Win.Misc.UltraExpandableGroupBoxPanel();
             this.sa1 = new SA();
@@ -1366,7 +1366,7 @@ namespace Velneto.RISr2.ReportingController
             this.uegbDatawindow = new Infragistics.Win.Misc.UltraExpandableGroupBox();
             this.uegbpanelDataWindow = new Infragistics.Win.Misc.UltraExpandableGroupBoxPanel();
             this.ultraExpandableGroupBoxPanel1 = new Infragistics.Win.Misc.UltraExpandableGroupBoxPanel();
-            this.playBackSpeed1 = new Velneto.RISr2.r2ReportingController.Controls.PlayBackSpeed();
+            this.playBackSpeed1 = new r2ReportingController.Controls.PlayBackSpeed();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.ultraExpandableGroupBox1)).BeginInit();
             this.ultraExpandableGroupBox1.SuspendLayout();

@@ -22,7 +22,7 @@ namespace Velneto.RISr2.ReportingController
     using Velneto.RISr2.r2Common.Controls;
     using Velneto.RISr2.r2Common.Login;
     using Velneto.RISr2.r2Common.Utils;
-    using Velneto.RISr2.ReportingController.Controls;
+    using r2ReportingController.Controls;
 
     public class SA : TreeBase, IComponents
     {

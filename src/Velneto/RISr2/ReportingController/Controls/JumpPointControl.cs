@@ -166,7 +166,7 @@ namespace Velneto.RISr2.ReportingController.Controls
         }
         else
         {
-          bIsJumpPoint = ReportingHelper.getInstance().mEditMode == EditMode.StandardReport && cmbFieldType.SelectedItem.ToString() == typeof( JumpPointField ).Name;
+          bIsJumpPoint = ReportingHelper.getInstance().mEditMode == ReportingHelper.EditMode.StandardResponse && cmbFieldType.SelectedItem.ToString() == typeof( JumpPointField ).Name;
         }
 
         if ( bIsJumpPoint && !_Wp.IsInsideUserInputField( bIsJumpPoint ) )

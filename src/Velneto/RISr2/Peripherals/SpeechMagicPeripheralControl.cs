@@ -1,0 +1,37 @@
+using Devices;
+
+namespace Velneto.RISr2.Peripherals
+{
+    public enum AudioControlDeviceType
+    {
+        SpeechMike,
+        FootPedal,
+        Simulated
+    }
+
+    /// <summary>The audio device the speech engine uses for its buttons.</summary>
+    public class AudioDeviceObject
+    {
+        private readonly DictationDevice mDevice;
+
+        internal AudioDeviceObject(DictationDevice aDevice)
+        {
+            mDevice = aDevice;
+        }
+
+        public AudioControlDeviceType AudioControlDeviceType
+        {
+            get { return (AudioControlDeviceType)mDevice.Kind; }
+        }
+    }
+
+    /// <summary>The device as the speech engine's audio device reports it.</summary>
+    public class SpeechMagicPeripheralControl : PeripheralControl
+    {
+        /// <summary>Null while no device is open and plugged in.</summary>
+        public AudioDeviceObject AudioDeviceObject
+        {
+            get { return deviceID != 0 && Device.Connected ? new AudioDeviceObject(Device) : null; }
+        }
+    }
+}
