@@ -28,7 +28,6 @@ using Velneto.RISr2.r2Common.Word;
 using Velneto.RISr2.r2Common.Controls;
 using Velneto.RISr2.r2Common.ControlIntercept;
 using Velneto.RISr2.Lib;
-using Velneto.RISr2.Lib.Reporting;
 using Velneto.RISr2.Lib.util;
 using Velneto.RISr2.r2Common.Event_Handlers.EventHandlers;
 using Velneto.RISr2.r2Lib.util;
