@@ -10,6 +10,7 @@ using Velneto.RISr2.Configuration;
 using Velneto.RISr2.DataWindow.DataWindowBase;
 using Velneto.RISr2.DictationControl;
 using Velneto.RISr2.r2Common.Utils;
+using Velneto.RISr2.r2Common.Word;
 using Velneto.RISr2.ReportingController;
 using Velneto.RISr2.UI.Main_Components.DataWindowViewers;
 
@@ -68,6 +69,13 @@ static class Program
             director.RegisterNewReportingFile(file, alias);
             director.SetActiveDocument(alias, recorder, reportingSystem, context);
             director.TreeBaseDrawObjects();
+
+            CachableDWContainer dataWindow = CachableDWContainer.GetInstance("DataWindow.dll", "DataWindow.dwc.STND_REPORT_ITEMS");
+            ReportHelper.EnsurePrimaryDWCHasBeenLoaded((DWContainer)dataWindow.Controls[0], context.DSC);
+            Panel holder = new Panel();
+            dataWindow.Dock = DockStyle.Fill;
+            holder.Controls.Add(dataWindow);
+            director.ShowDataWindow(holder);
             Console.WriteLine("Opened exam " + alias + " (" + director.getCachedReportingFileNameByPPSKey(ppsKey) + ")");
         };
 

@@ -57,6 +57,20 @@ namespace Infragistics.Win.Misc
             base.SetBoundsCore(x, y, width, height, specified);
         }
 
+        /// <summary>The panel fills the area below the header and shows while the box is expanded.</summary>
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            foreach (Control c in Controls)
+            {
+                if (c is UltraExpandableGroupBoxPanel)
+                {
+                    c.Bounds = DisplayRectangle;
+                    c.Visible = expanded;
+                }
+            }
+            base.OnLayout(e);
+        }
+
         protected override void OnFontChanged(EventArgs e)
         {
             base.OnFontChanged(e);
