@@ -28,10 +28,10 @@ namespace Velneto.RISr2.Peripherals
     /// <summary>The device as the speech engine's audio device reports it.</summary>
     public class SpeechMagicPeripheralControl : PeripheralControl
     {
-        /// <summary>Null while no device is open and plugged in.</summary>
+        /// <summary>Null while no device is open and plugged in, or no sound device is installed.</summary>
         public AudioDeviceObject AudioDeviceObject
         {
-            get { return deviceID != 0 && Device.Connected ? new AudioDeviceObject(Device) : null; }
+            get { return deviceID != 0 && Device.Connected && AudioDevice.Instance.Present ? new AudioDeviceObject(Device) : null; }
         }
     }
 }

@@ -1092,10 +1092,8 @@ namespace Velneto.RISr2.ReportingController
 		//set the appropriate event handler for the system
 		public void VolumeMeterEnable(bool aEnable)
 		{
-			// The subscription is inverted: enabling the meter removes this handler, and disabling
-			// it adds one.
-			if(aEnable)IRecordingSystem.OnSetVolume -= DoSetVolume;
-			else IRecordingSystem.OnSetVolume += DoSetVolume;
+			if(aEnable)IRecordingSystem.OnSetVolume += DoSetVolume;
+			else IRecordingSystem.OnSetVolume -= DoSetVolume;
 		}
 
 
@@ -2164,9 +2162,8 @@ namespace Velneto.RISr2.ReportingController
 		{
 			if (InvokeRequired)
 			{
-				// There is no else here, so the body also runs on the calling thread and the
-				// handlers fire twice when invoked off the UI thread.
 				BeginInvoke(new DoAudioWizardCompleteCallback(DoAudioWizardComplete), new object[]{sender, e});
+				return;
 			}
 			mPeripheralControl.activate();
 			if (AudioWizardCompleteEvent != null)

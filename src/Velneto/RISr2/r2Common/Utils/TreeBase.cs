@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.ReportingController;
@@ -76,7 +77,10 @@ namespace Velneto.RISr2.r2Common.Utils
             CompleteLoadTree();
         }
 
-        /// <summary>Shows mTreeNodes in the tree, on the UI thread.</summary>
+        /// <summary>
+        /// Shows mTreeNodes in the tree, on the UI thread. The selected entry stays selected, since the
+        /// menu handlers read it after their dialog (a modal dialog refreshes the helper panel under Mono).
+        /// </summary>
         public void LoadNodesCollectionToTree()
         {
             if (InvokeRequired)
@@ -84,11 +88,14 @@ namespace Velneto.RISr2.r2Common.Utils
                 Invoke(new MethodInvoker(LoadNodesCollectionToTree));
                 return;
             }
+            string selected = treeView.SelectedNode?.Name;
             treeView.BeginUpdate();
             treeView.Nodes.Clear();
             treeView.Nodes.AddRange(mTreeNodes.ToArray());
             if (treeView.TreeViewNodeSorter != null)
                 treeView.Sort();
+            if (selected != null)
+                treeView.SelectedNode = treeView.Nodes.Find(selected, true).FirstOrDefault();
             treeView.EndUpdate();
         }
 

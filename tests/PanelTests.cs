@@ -1,0 +1,701 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using Infragistics.Win.UltraWinTree;
+using r2Common.Fields;
+using Velneto.RISr2.Configuration;
+using Velneto.RISr2.DataWindow.DataWindowBase;
+using Velneto.RISr2.Datastore.WebReference;
+using Velneto.RISr2.DictationControl;
+using Velneto.RISr2.r2Common.Controls;
+using Velneto.RISr2.r2Common.Reporting;
+using Velneto.RISr2.r2Common.Utils;
+using Velneto.RISr2.ReportingController;
+using Velneto.RISr2.ReportingController.Controls;
+using Velneto.RISr2.UI.Main_Components.DataWindowViewers;
+using WordHost;
+using WordProxyInf;
+using Xunit;
+using Timer = System.Windows.Forms.Timer;
+using TreeView = System.Windows.Forms.TreeView;
+
+/// <summary>
+/// The host's part for the panel tests, as example/Program.cs does it: the helper panel on a shown form,
+/// the director started in speech mode, the sample exam opened. Dispose closes the exam and the form.
+/// </summary>
+sealed class PanelSession : IDisposable
+{
+    public readonly Form Form = new Form { Width = 1000, Height = 750 };
+    public readonly ReportingHelper Helper;
+    public readonly ReportingDirector Director = ReportingDirector.getInstance();
+    public readonly List<string> Events = new List<string>();
+    public RISContext Context;
+    public IReportingSystem Rs;
+    public SoundRecorder Recorder;
+    readonly List<Tuple<EventInfo, Delegate>> mWatched = new List<Tuple<EventInfo, Delegate>>();
+
+    /// <summary>aSettings runs on the fresh settings before the panel is built.</summary>
+    public PanelSession(Action aSettings = null)
+    {
+        TestHost.Reset();
+        aSettings?.Invoke();
+        // A panel left by an earlier test is disposed, so that getInstance builds a fresh one.
+        ReportingHelper.getInstance().Dispose();
+        Helper = ReportingHelper.getInstance();
+        Helper.Dock = DockStyle.Right;
+        Helper.Width = 320;
+        Form.Controls.Add(Helper);
+        Form.Show();
+        Pump();
+        Director.TempStoragePath = TestHost.Config.TempStoragePath;
+        Director.InitializeReportingControl(true);
+        Director.InitializeReport(ReportingDirector.ReportingMode.PHILIPS_SPEECH);
+    }
+
+    /// <summary>Sets a permission in the settings file and loads the settings again.</summary>
+    public static void Permission(string aResource, string aLevel)
+    {
+        XmlDocument doc = new XmlDocument();
+        doc.Load(TestHost.Config.FilePath);
+        ((XmlElement)doc.SelectSingleNode("//permission[@name='" + aResource + "']")).SetAttribute("value", aLevel);
+        doc.Save(TestHost.Config.FilePath);
+        SystemConfiguration.Load(TestHost.Config.FilePath);
+    }
+
+    /// <summary>Opens the sample exam (changed by aChange) as the host does.</summary>
+    public void Open(Action<DataSetContainer> aChange = null)
+    {
+        string temp = TestHost.Config.TempStoragePath;
+        Context = TestHost.SampleExam();
+        aChange?.Invoke(Context.DSC);
+        string alias = Context.DSC.ppsDetail.PPS[0].PPS_KEY.ToString();
+        Recorder = new SoundRecorder(Director.ProvideRecordingSystem(Context.DSC, ReportingDirector.ReportingMode.PHILIPS_SPEECH));
+        Recorder.open(temp + "Report" + alias + ".wav", alias);
+        Rs = Director.ProvideReportingSystem(Context.DSC.reportDetail);
+        Rs.Open(temp + "Report" + alias + ".doc", null, "");
+        Director.RegisterNewReportingFile(Rs.FileName, alias);
+        Director.SetActiveDocument(alias, Recorder, Rs, Context);
+        Director.TreeBaseDrawObjects();
+        Pump();
+    }
+
+    /// <summary>Records the director's event as "Name arg,arg" in Events until Dispose.</summary>
+    public void Watch(params string[] aEvents)
+    {
+        foreach (string name in aEvents)
+        {
+            EventInfo e = typeof(ReportingDirector).GetEvent(name);
+            ParameterInfo[] ps = e.EventHandlerType.GetMethod("Invoke").GetParameters();
+            Delegate h = ps.Length == 0 ? new Action(() => Events.Add(name))
+                : ps[0].ParameterType == typeof(string) ? (Delegate)new Action<string>(a => Events.Add(name + " " + a))
+                : new Action<string[]>(a => Events.Add(name + " " + string.Join(",", a)));
+            h = Delegate.CreateDelegate(e.EventHandlerType, h.Target, h.Method);
+            e.AddEventHandler(null, h);
+            mWatched.Add(Tuple.Create(e, h));
+        }
+    }
+
+    /// <summary>Inserts the field at the cursor, then puts the cursor at the start of its text.</summary>
+    public T Add<T>(T aField) where T : Field
+    {
+        Field f = aField;
+        f.ParentID = Rs.GetParentFieldID();
+        Rs.InsertField(ref f);
+        Rs.MoveToStartOfField();
+        return aField;
+    }
+
+    public TabControl Tabs
+    {
+        get { return Find<TabControl>(Helper, "TabAnswer"); }
+    }
+
+    public void Tab(string aName)
+    {
+        Tabs.SelectedTab = Tabs.TabPages[aName];
+        Pump();
+    }
+
+    public static T Find<T>(Control aRoot, string aName) where T : Control
+    {
+        return (T)aRoot.Controls.Find(aName, true)[0];
+    }
+
+    public static void Menu(Control aControl, string aItem)
+    {
+        aControl.ContextMenuStrip.Items[aItem].PerformClick();
+    }
+
+    public static string[] Texts(System.Collections.IEnumerable aNodes)
+    {
+        return aNodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+    }
+
+    /// <summary>Clicks the row of the tree stand-in's i-th node, as the mouse does.</summary>
+    public static void Click(UltraTree aTree, int i)
+    {
+        TreeView tv = (TreeView)aTree.Controls[0];
+        System.Drawing.Rectangle r = tv.Nodes.Cast<TreeNode>().Concat(tv.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>())).ElementAt(i).Bounds;
+        typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(tv, new object[] { new MouseEventArgs(MouseButtons.Left, 1, r.X + 2, r.Y + r.Height / 2, 0) });
+        Pump();
+    }
+
+    /// <summary>Processes the pending window messages; with aUntil, until it holds (at most 5 s).</summary>
+    public static void Pump(Func<bool> aUntil = null)
+    {
+        DateTime end = DateTime.Now.AddSeconds(5);
+        do
+        {
+            Thread.Sleep(10);
+            Application.DoEvents();
+        }
+        while (aUntil != null && !aUntil() && DateTime.Now < end);
+    }
+
+    /// <summary>
+    /// Runs aOpen, which shows modal dialogs, and drives each new one from a timer: aStep gets it on
+    /// every tick until it returns true, then it is closed. Returns how many dialogs were driven.
+    /// </summary>
+    public static int Modal(Action aOpen, Func<Form, bool> aStep)
+    {
+        Form[] before = Application.OpenForms.Cast<Form>().ToArray();
+        int count = 0;
+        System.Runtime.ExceptionServices.ExceptionDispatchInfo error = null;
+        Timer t = new Timer { Interval = 50 };
+        t.Tick += delegate
+        {
+            Form f = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(x => x.Modal && !before.Contains(x));
+            if (f == null)
+                return;
+            bool done = true;
+            try { done = aStep(f); }
+            catch (Exception e) { error = error ?? System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e); }
+            if (done)
+            {
+                count++;
+                f.Close();
+            }
+        };
+        t.Start();
+        try { aOpen(); }
+        finally { t.Dispose(); }
+        error?.Throw();
+        return count;
+    }
+
+    /// <summary>Answers a modal message box with aAnswer.</summary>
+    public static int Answer(Action aOpen, DialogResult aAnswer = DialogResult.OK)
+    {
+        return Modal(aOpen, f => { f.DialogResult = aAnswer; return true; });
+    }
+
+    public void Dispose()
+    {
+        foreach (Tuple<EventInfo, Delegate> w in mWatched)
+            w.Item1.RemoveEventHandler(null, w.Item2);
+        MessageBoxCS.Answer = null;
+        if (Recorder != null && Recorder.isRecording)
+            Recorder.stop();
+        if (Context != null)
+            Director.Close(Context.DSC.ppsDetail.PPS[0].PPS_KEY);
+        Form.Dispose();
+        // RPTSections never removes its director handlers: those of the disposed panels are dropped.
+        foreach (EventInfo e in typeof(ReportingDirector).GetEvents(BindingFlags.Public | BindingFlags.Static))
+        {
+            Delegate d = typeof(ReportingDirector).GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null) as Delegate;
+            foreach (Delegate h in d?.GetInvocationList() ?? new Delegate[0])
+                if ((h.Target as Control)?.IsDisposed == true)
+                    e.RemoveEventHandler(null, h);
+        }
+    }
+}
+
+/// <summary>Jobs 3 and 7: the helper panel as the director opens a report in it, and its layout.</summary>
+public class PanelHelperTests
+{
+    [Fact]
+    public void OpeningPopulatesPanelsAndCloseClearsThem()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Watch("SetActiveReportCompleteEvent", "CloseReportCompleteEvent");
+            s.Open();
+            Assert.Equal(new[] { "SetActiveReportCompleteEvent" }, s.Events);
+            Assert.Equal(new List<decimal> { 501 }, s.Helper.StudyCodeKeys);
+            Assert.True(s.Helper.AutoText.Enabled && s.Helper.StandardReport.Enabled && s.Helper.DecisionTree.Enabled && s.Helper.Template.Enabled);
+            Assert.Equal(4, s.Helper.AutoText.TreeView.Nodes.Count);
+            Assert.Equal(4, s.Helper.StandardReport.TreeView.Nodes.Count);
+            Assert.Equal(new[] { "CT Chest" }, PanelSession.Texts(PanelSession.Find<TreeView>(s.Helper.DecisionTree, "msDecisionTree").Nodes));
+
+            s.Director.Close(9001);
+            Assert.Equal("CloseReportCompleteEvent", s.Events.Last());
+            Assert.Null(s.Director.ReportingSystem);
+            s.Context = null;
+        }
+    }
+
+    [Fact]
+    public void ApprovedReportDisablesTheInsertingPanels()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Watch("SetActiveReportCompleteEvent");
+            s.Open(d => d.ppsDetail.PPS[0].STATUS_KEY = TestHost.Config.ApprovedStatusKey);
+            Assert.Equal(new[] { "SetActiveReportCompleteEvent" }, s.Events);
+            Assert.False(s.Helper.AutoText.Enabled || s.Helper.StandardReport.Enabled || s.Helper.DecisionTree.Enabled || s.Helper.Template.Enabled);
+            Assert.Empty(PanelSession.Find<TreeView>(s.Helper.DecisionTree, "msDecisionTree").Nodes);
+            s.Tab("tabPageAutoText");
+            Assert.Empty(PanelSession.Find<TreeView>(s.Helper.Template, "tvTemplates").Nodes);
+        }
+    }
+
+    [Fact]
+    public void TemplatesFollowTheReportFormat()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Open(d => d.reportDetail.REPORT[0].FORMAT = "LEGACY.RTF");
+            s.Tab("tabPageAutoText");
+            Assert.Equal(new[] { "(501) CT Chest - CT chest legacy" }, PanelSession.Texts(PanelSession.Find<TreeView>(s.Helper.Template, "tvTemplates").Nodes));
+        }
+    }
+
+    [Fact]
+    public void SavedPreferenceAndDeniedPermissionShapeThePanel()
+    {
+        using (PanelSession s = new PanelSession(() =>
+        {
+            UserPreferenceContainer p = UserPreferenceContainer.getInstance();
+            p.ShowSA = false;
+            p.ReportTabBodyFontSize = 10;
+            p.saveUserPreferences(true);
+            PanelSession.Permission("UI.PPS.ReportingHelper.VoiceCommands.OpenForm", "Deny");
+        }))
+        {
+            Assert.Equal(new[] { "tabPageDecisionTree", "tabPageAutoText" }, s.Tabs.TabPages.Cast<TabPage>().Select(p => p.Name));
+            s.Tab("tabPageAutoText");
+            s.Helper.Refresh();
+            Control at = PanelSession.Find<Control>(s.Helper, "ultraExpandableGroupBox3");
+            Control sections = PanelSession.Find<Control>(s.Helper, "ultraExpandableGroupBox5");
+            Control templates = PanelSession.Find<Control>(s.Helper, "ultraExpandableGroupBox2");
+            Assert.False(PanelSession.Find<Control>(s.Helper, "ultraExpandableGroupBox4").Visible);
+            Assert.True(at.Visible && sections.Visible && templates.Visible);
+            Assert.Equal(10, s.Helper.AutoText.TreeView.Font.Size);
+            int h = s.Helper.splitContainer2.Panel1.Height;
+            Assert.Equal(new[] { (int)(h * 0.40), (int)(h * 0.30), (int)(h * 0.30) }, new[] { at.Height, sections.Height, templates.Height });
+
+            // Collapsing the AutoText box leaves the two other boxes half of the rest each.
+            ((Infragistics.Win.Misc.UltraExpandableGroupBox)at).Expanded = false;
+            Assert.Equal((int)((h - at.Height) * 0.50), sections.Height);
+            Assert.Equal(sections.Height, templates.Height);
+        }
+    }
+
+    [Fact]
+    public void DataWindowIsSuspendedWhileItsBoxIsCollapsed()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Open();
+            CachableDWContainer dw = CachableDWContainer.GetInstance("DataWindow.dll", "DataWindow.dwc.STND_REPORT_ITEMS");
+            Panel holder = new Panel();
+            holder.Controls.Add(dw);
+            s.Director.ShowDataWindow(holder);
+            Assert.True(s.Helper.uegbDatawindow.Expanded);
+            Assert.False(dw.Suspend);
+            s.Helper.uegbDatawindow.Expanded = false;
+            Assert.True(dw.Suspend);
+            s.Helper.uegbDatawindow.Expanded = true;
+            Assert.False(dw.Suspend);
+
+            UserPreferenceContainer.getInstance().ReportingHelperDWExpanded = false;
+            s.Helper.Refresh();
+            Assert.False(s.Helper.uegbDatawindow.Expanded);
+            Assert.True(dw.Suspend);
+        }
+    }
+
+    [Fact]
+    public void SplitterReturnsToTheSavedDistance()
+    {
+        using (PanelSession s = new PanelSession(() => UserPreferenceContainer.getInstance().ReportingHelperDWSplitter = 250))
+        {
+            PanelSession.Pump(() => s.Helper.WasOpened);
+            SplitContainer split = s.Helper.splitContainer2;
+            Assert.Equal(250, split.SplitterDistance);
+            split.SplitterDistance = 200;
+            PanelSession.Pump();
+            Assert.Equal(250, split.SplitterDistance);
+        }
+    }
+
+    [Fact]
+    public void RecordingLocksTheTabs()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Open();
+            Assert.True(s.Recorder.record());
+            Assert.False(s.Tabs.Enabled);
+            s.Recorder.stop();
+            PanelSession.Pump();
+            Assert.True(s.Tabs.Enabled);
+        }
+    }
+}
+
+/// <summary>Jobs 8 to 12: the AutoText, Standard Answers, search, decision tree and templates panels.</summary>
+public class PanelListTests
+{
+    [Fact]
+    public void AutoTextListsTheUsersEntriesAndPreviewInserts()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Watch("InsertAutoTextEvent");
+            s.Open();
+            TreeView tv = s.Helper.AutoText.TreeView;
+            Assert.Equal(new[] { "Chest comparison", "No change (added by a user)", "Normal chest (added by me)", "Signature" }, PanelSession.Texts(tv.Nodes));
+
+            s.Tab("tabPageAutoText");
+            tv.SelectedNode = tv.Nodes["101"];
+            PanelSession.Modal(() => PanelSession.Menu(tv, "previewToolStripMenuItem"), f => { f.AcceptButton.PerformClick(); return true; });
+            string file = ReportingSettings.ReportingAutoTextPath + "AT101.doc";
+            Assert.Equal(File.ReadAllBytes(TestHost.Config.DataFolder + "AutoTexts/AT101.doc"), File.ReadAllBytes(file));
+            Assert.Equal(File.ReadAllText(TestHost.Config.DataFolder + "AutoTexts/AT101.xml"), File.ReadAllText(Path.ChangeExtension(file, ".xml")));
+            Assert.Equal(new[] { "InsertAutoTextEvent " + file + ",False,true" }, s.Events);
+        }
+    }
+
+    [Fact]
+    public void AutoTextDeleteRemovesAnOwnEntryAndAsksForAShared()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Open();
+            s.Tab("tabPageAutoText");
+            TreeView tv = s.Helper.AutoText.TreeView;
+            tv.SelectedNode = tv.Nodes["101"];
+            PanelSession.Menu(tv, "deleteToolStripMenuItem");
+            AutoText stored = new AutoText();
+            stored.ReadXml(TestHost.Config.DataFolder + "AutoText.xml");
+            Assert.Null(stored.AUTO_TEXT.FindByAUTO_TEXT_KEY(101));
+            Assert.Empty(stored.AUTO_TEXT_X_PERSON.Select("AUTO_TEXT_KEY = 101"));
+            Assert.Equal(new[] { "Chest comparison", "No change (added by a user)", "Signature" }, PanelSession.Texts(tv.Nodes));
+
+            // Entry 102 is linked to two users: answering No keeps it.
+            tv.SelectedNode = tv.Nodes["102"];
+            Assert.Equal(1, PanelSession.Answer(() => PanelSession.Menu(tv, "deleteToolStripMenuItem"), DialogResult.No));
+            Assert.Equal(3, tv.Nodes.Count);
+            Assert.Equal(2, s.Helper.AutoText.mDSAutoTextAll.AUTO_TEXT.FindByAUTO_TEXT_KEY(102).GetAUTO_TEXT_X_PERSONRows().Length);
+        }
+    }
+
+    [Fact]
+    public void AutoTextNewEntryIsSavedAsTheUsersOwn()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Open();
+            s.Tab("tabPageAutoText");
+            TreeView tv = s.Helper.AutoText.TreeView;
+            PanelSession.Modal(() => PanelSession.Menu(tv, "newToolStripMenuItem"), f =>
+            {
+                TextBox[] boxes = f.Controls.OfType<TextBox>().ToArray();
+                boxes[0].Text = "Lungs clear";
+                boxes[2].Text = "The lungs are clear.";
+                f.AcceptButton.PerformClick();
+                return true;
+            });
+            Assert.Contains("Lungs clear (added by me)", PanelSession.Texts(tv.Nodes));
+            AutoText stored = new AutoText();
+            stored.ReadXml(TestHost.Config.DataFolder + "AutoText.xml");
+            AutoText.AUTO_TEXTRow row = stored.AUTO_TEXT.Cast<AutoText.AUTO_TEXTRow>().Single(r => r.NAME == "Lungs clear");
+            Assert.Equal(new object[] { 303m, 1001m, 1m, "The lungs are clear." }, new object[] { row.AUTO_TEXT_KEY, row.OWNER_PERSON_KEY, row.AUTO_TEXT_TYPE_KEY, row.TEXT });
+            Assert.Equal(1001m, row.GetAUTO_TEXT_X_PERSONRows().Single().RADIOLOGIST_PERSON_KEY);
+        }
+    }
+
+    [Fact]
+    public void StandardAnswersListTheUsersEntriesAndInsertRaisesTheNormalEvents()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Watch("InsertNormalEvent", "InsertNormalCompletedEvent");
+            s.Open();
+            TreeView tv = s.Helper.StandardReport.TreeView;
+            Assert.Equal(new[] { "Normal (organisation)", "Normal chest (organisation)", "Normal CT chest (added by me)", "Normal study (added by me)" }, PanelSession.Texts(tv.Nodes));
+            s.Helper.StandardReport.Insert(tv.Nodes[2].Name, true, false);
+            Assert.Equal(new[] { "InsertNormalEvent 201", "InsertNormalCompletedEvent" }, s.Events);
+        }
+    }
+
+    /// <summary>Searches in the panel's search form and inserts the first entry found; returns the result tree.</summary>
+    static string[] Search(TreeBase aPanel, string aText)
+    {
+        string[] found = null;
+        PanelSession.Modal(() => PanelSession.Menu(aPanel.TreeView, "searchToolStripMenuItem"), f =>
+        {
+            TreeView results = (TreeView)f.Controls.Find("tvSearchResults", false).FirstOrDefault();
+            if (results == null)
+            {
+                Control text = PanelSession.Find<Control>(f, "tbxAutoTextDesc");
+                if (text.Text != aText)
+                {
+                    text.Text = aText;
+                    PanelSession.Find<Button>(f, "btnSearch").PerformClick();
+                }
+                return false;
+            }
+            Func<TreeNode, IEnumerable<string>> flat = null;
+            flat = n => new[] { n.Text }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(c => flat(c).Select(t => "  " + t)));
+            found = results.Nodes.Cast<TreeNode>().SelectMany(flat).ToArray();
+            PanelSession.Menu(results, "insertToolStripMenuItem");
+            return true;
+        });
+        return found;
+    }
+
+    [Fact]
+    public void SearchFormFindsByDescriptionAndInserts()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Watch("InsertAutoTextEvent", "InsertNormalEvent", "InsertNormalCompletedEvent");
+            s.Open();
+            s.Tab("tabPageAutoText");
+            Assert.Equal(new[] { "Normal chest (added by me)", "All Personal", "  CT Chest", "    Normal chest", "    Chest comparison",
+                "Chest comparison", "All Organizational", "  CT Chest" }, Search(s.Helper.AutoText, "CHEST"));
+            Assert.Equal(new[] { "Normal CT chest (added by me)", "All Personal", "  CT Chest", "    Normal CT chest" }, Search(s.Helper.StandardReport, " ct "));
+            Assert.Equal(new[] { "InsertAutoTextEvent " + ReportingSettings.ReportingAutoTextPath + "AT101.doc,False,true", "InsertNormalEvent 201", "InsertNormalCompletedEvent" }, s.Events);
+        }
+    }
+
+    [Fact]
+    public void DecisionTreeInsertsTheChosenNormalAndWaitsWhileHidden()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Watch("InsertNormalEvent", "InsertNormalCompletedEvent");
+            s.Open();
+            TreeView tv = PanelSession.Find<TreeView>(s.Helper.DecisionTree, "msDecisionTree");
+            Label noData = PanelSession.Find<Label>(s.Helper.DecisionTree, "label1");
+            Assert.Equal(new[] { "Normal CT chest", "No acute abnormality" }, PanelSession.Texts(tv.Nodes[0].Nodes));
+            Assert.False(noData.Visible);
+            tv.SelectedNode = tv.Nodes[0];
+            PanelSession.Menu(tv, "insertToolStripMenuItem");
+            tv.SelectedNode = tv.Nodes[0].Nodes[1];
+            PanelSession.Menu(tv, "insertToolStripMenuItem");
+            Assert.Equal(new[] { "InsertNormalEvent 204", "InsertNormalCompletedEvent" }, s.Events);
+
+            s.Tab("tabPageAutoText");
+            s.Helper.DecisionTree.Populate(new List<decimal> { 502 });
+            Assert.Single(tv.Nodes);
+            s.Tab("tabPageDecisionTree");
+            Assert.Empty(tv.Nodes);
+            Assert.True(noData.Visible);
+        }
+    }
+
+    [Fact]
+    public void TemplatesListTheActiveProcedureAndSeriesTemplatesAndInsert()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Watch("InsertTemplateEvent", "InsertTemplateCompletedEvent");
+            s.Open();
+            s.Tab("tabPageAutoText");
+            TreeView tv = PanelSession.Find<TreeView>(s.Helper.Template, "tvTemplates");
+            Assert.Equal(new[] { "(501) CT Chest - CT chest standard", "Chest series - Chest series standard" }, PanelSession.Texts(tv.Nodes));
+            tv.SelectedNode = tv.Nodes[1];
+            PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
+            Assert.Equal(new[] { "InsertTemplateEvent 802", "InsertTemplateCompletedEvent" }, s.Events);
+        }
+    }
+
+    [Fact]
+    public void TemplateInsertChecksAddendumSignOffAndReplacement()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Watch("InsertTemplateEvent", "InsertTemplateCompletedEvent");
+            s.Open();
+            s.Tab("tabPageAutoText");
+            TreeView tv = PanelSession.Find<TreeView>(s.Helper.Template, "tvTemplates");
+            tv.SelectedNode = tv.Nodes[0];
+            List<string> asked = new List<string>();
+            DialogResult answer = DialogResult.No;
+            MessageBoxCS.Answer = (text, caption, buttons) => { asked.Add(text); return answer; };
+            ReportDetail.REPORTRow report = s.Context.DSC.reportDetail.REPORT[0];
+            report.ADDENDUM = "Y";
+            PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
+            report.ADDENDUM = "N";
+            report.VERIFIED1_BY_RESOURCE_ID_KEY = 5;
+            PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
+            report.SetVERIFIED1_BY_RESOURCE_ID_KEYNull();
+            report.AcceptChanges();
+            PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
+            answer = DialogResult.Yes;
+            PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
+            string replace = "Would you like to replace the current document with the selected template?";
+            Assert.Equal(new[] { "You cannot change the template on a report that contains an addendum.",
+                "You cannot change the template on an exam that has been signed off.", replace, replace }, asked);
+            Assert.Equal(new[] { "InsertTemplateEvent 801", "InsertTemplateCompletedEvent" }, s.Events);
+        }
+    }
+}
+
+/// <summary>Jobs 13 and 14: the report sections tree and the field editor.</summary>
+public class PanelFieldTests
+{
+    static string[] Texts(UltraTree aTree)
+    {
+        return aTree.Nodes.Cast<UltraTreeNode>().Select(n => n.Text).ToArray();
+    }
+
+    [Fact]
+    public void SectionsReloadOnTheDirectorsEventsAndClearOnClose()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Open();
+            s.Tab("tabPageAutoText");
+            UltraTree tree = (UltraTree)s.Helper.DocumentMapViewer.Controls[0];
+            UserInputField findings = s.Add(new UserInputField { Name = "Findings", DisplayText = "none" });
+            JumpPointField size = s.Add(new JumpPointField { Name = "Size", DisplayText = "size", VoiceEnabled = true });
+            s.Add(new DataField { Name = "ExamNumber", DisplayText = "{ExamNumber}" });
+            Assert.Empty(Texts(tree));
+            // An empty file name ends an auto text insertion.
+            s.Director.InsertAutoText("", true, true);
+            Assert.Equal(new[] { "Findings" }, Texts(tree));
+            UltraTreeNode node = tree.Nodes[0].Nodes[0];
+            Assert.Equal("Size", node.Text);
+            Assert.Equal(new[] { 1, 1 }, new[] { node.LeftImages.Count, node.RightImages.Count });
+            TreeNode shown = ((TreeView)tree.Controls[0]).Nodes[0];
+            shown.Collapse();
+            Assert.True(shown.IsExpanded);
+
+            s.Rs.DeleteField(size);
+            Assert.False(tree.Nodes[0].HasNodes);
+            s.Rs.Document.Select(Story.Main, 0, 0);
+            s.Helper.MoveToFirstUserInput(false);
+            Assert.Same(findings, s.Rs.GetCurrentField());
+
+            s.Director.Close(9001);
+            s.Context = null;
+            Assert.Empty(Texts(tree));
+        }
+    }
+
+    [Fact]
+    public void SectionsClickMovesToTheFieldAndDropsOneGoneFromTheDocument()
+    {
+        using (PanelSession s = new PanelSession())
+        {
+            s.Open();
+            s.Tab("tabPageAutoText");
+            UltraTree tree = (UltraTree)s.Helper.DocumentMapViewer.Controls[0];
+            // Added in the reverse of their order in the text: the tree sorts them by position.
+            s.Rs.Document.Replace(Story.Main, 0, 0, "Text.");
+            s.Rs.Document.Select(Story.Main, 5, 5);
+            UserInputField conclusion = s.Add(new UserInputField { Name = "Conclusion", DisplayText = "none" });
+            s.Rs.Document.Select(Story.Main, 0, 0);
+            UserInputField technique = s.Add(new UserInputField { Name = "Technique", DisplayText = "none" });
+            s.Helper.ReporSections.Refresh();
+            Assert.Equal(new[] { "Technique", "Conclusion" }, Texts(tree));
+
+            Field selected = null;
+            s.Helper.DocumentMapViewer.FieldSelected += (o, f) => selected = f;
+            s.Rs.Document.Select(Story.Main, 0, 0);
+            PanelSession.Click(tree, 1);
+            Assert.Same(conclusion, selected);
+            Assert.Same(conclusion, s.Rs.GetCurrentField());
+
+            s.Rs.Document.Bookmarks.RemoveAll(b => b.Name == "START" + technique.Id);
+            Assert.Equal(1, PanelSession.Answer(() => PanelSession.Click(tree, 0)));
+            Assert.Equal(new[] { "Conclusion" }, Texts(tree));
+            Assert.DoesNotContain(technique, s.Rs.DocumentMap.Fields);
+        }
+    }
+
+    /// <summary>Chooses the type (and name) in the editor and clicks Insert; true when refused with a message.</summary>
+    static bool Refused(JumpPointControl aEditor, string aType, string aName = null)
+    {
+        PanelSession.Find<ComboBox>(aEditor, "cmbFieldType").SelectedItem = aType;
+        if (aName != null)
+            PanelSession.Find<MaskedTextBox>(aEditor, "txtName").Text = aName;
+        return PanelSession.Answer(() => PanelSession.Find<Button>(aEditor, "btnInsert").PerformClick()) == 1;
+    }
+
+    static JumpPointControl Editor(PanelSession s, Form aForm)
+    {
+        JumpPointControl editor = new JumpPointControl { Dock = DockStyle.Fill };
+        aForm.Controls.Add(editor);
+        aForm.Show();
+        editor.Wp = s.Rs;
+        PanelSession.Pump();
+        return editor;
+    }
+
+    [Fact]
+    public void FieldEditorInsertsByThePlacementRules()
+    {
+        using (PanelSession s = new PanelSession())
+        using (Form form = new Form())
+        {
+            s.Open();
+            s.Rs.ValidNodes = new List<string> { "Exam.ExamNumber", "Report.Summary" };
+            JumpPointControl ed = Editor(s, form);
+            Assert.True(Refused(ed, "JumpPointField", "Size"));
+            Assert.False(Refused(ed, "UserInputField", "Findings"));
+            s.Rs.MoveToStartOfField();
+            Assert.True(Refused(ed, "UserInputField", "Other"));
+            Assert.True(Refused(ed, "InternalField"));
+            Assert.False(Refused(ed, "JumpPointField", "Size"));
+            s.Rs.MoveToStartOfField();
+            Assert.True(Refused(ed, "DataField"));
+            s.Rs.Document.Select(Story.Header, 0, 0);
+            Assert.True(Refused(ed, "UserInputField", "Head"));
+            Assert.False(Refused(ed, "DataField"));
+
+            List<Field> fields = s.Rs.DocumentMap.Fields;
+            Assert.Equal(new[] { "UserInputField Findings", "JumpPointField Size", "DataField ExamNumber" }, fields.Select(f => f.GetType().Name + " " + f.Name));
+            Assert.Equal(fields[0].Id, fields[1].ParentID);
+            DataField data = (DataField)fields[2];
+            Assert.Equal(new object[] { "Exam", "ExamNumber", "{ExamNumber}", DocumentArea.Header }, new object[] { data.DataWindow, data.XPathExpression, data.DisplayText, data.DocumentArea });
+        }
+    }
+
+    [Fact]
+    public void FieldEditorEditsTheSelectedFieldThenUpdatesAndRemovesIt()
+    {
+        using (PanelSession s = new PanelSession())
+        using (Form form = new Form())
+        {
+            s.Open();
+            UserInputField findings = s.Add(new UserInputField { Name = "Findings", DisplayText = "none" });
+            s.Add(new JumpPointField { Name = "Size", DisplayText = "size" });
+            JumpPointControl ed = Editor(s, form);
+            UltraTree tree = (UltraTree)PanelSession.Find<Control>(ed, "documentMapViewer1").Controls[0];
+            Button update = PanelSession.Find<Button>(ed, "btnUpdate");
+            MaskedTextBox name = PanelSession.Find<MaskedTextBox>(ed, "txtName");
+            PanelSession.Click(tree, 1);
+            Assert.Equal(new object[] { "JumpPointField", "Size", false }, new object[] { PanelSession.Find<ComboBox>(ed, "cmbFieldType").SelectedItem, name.Text, update.Enabled });
+            name.Text = "Width";
+            Assert.True(update.Enabled);
+            update.PerformClick();
+            Assert.Equal(new[] { "Findings", "Width" }, s.Rs.DocumentMap.Fields.Select(f => f.Name));
+            Assert.Equal(findings.Id, s.Rs.DocumentMap.Fields[1].ParentID);
+
+            PanelSession.Click(tree, 1);
+            PanelSession.Find<Button>(ed, "btnRemove").PerformClick();
+            Assert.Equal(new[] { "Findings" }, s.Rs.DocumentMap.Fields.Select(f => f.Name));
+        }
+    }
+}
