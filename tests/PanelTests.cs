@@ -262,7 +262,14 @@ public class PanelHelperTests
         {
             s.Open(d => d.reportDetail.REPORT[0].FORMAT = "LEGACY.RTF");
             s.Tab("tabPageAutoText");
-            Assert.Equal(new[] { "(501) CT Chest - CT chest legacy" }, PanelSession.Texts(PanelSession.Find<TreeView>(s.Helper.Template, "tvTemplates").Nodes));
+            TreeView templates = PanelSession.Find<TreeView>(s.Helper.Template, "tvTemplates");
+            Assert.Equal(new[] { "(501) CT Chest - CT chest legacy" }, PanelSession.Texts(templates.Nodes));
+            // A populate while shown is not undone by the one that waited while hidden.
+            string[] diagnostic = { "(501) CT Chest - CT chest standard", "Chest series - Chest series standard" };
+            s.Helper.RPTTemplateSelector.Populate(s.Context, TestHost.Config.DocumentTypeDiagnosticReport);
+            s.Tab("tabPageDecisionTree");
+            s.Tab("tabPageAutoText");
+            Assert.Equal(diagnostic, PanelSession.Texts(templates.Nodes));
         }
     }
 
@@ -456,6 +463,7 @@ public class PanelListTests
             Func<TreeNode, IEnumerable<string>> flat = null;
             flat = n => new[] { n.Text }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(c => flat(c).Select(t => "  " + t)));
             found = results.Nodes.Cast<TreeNode>().SelectMany(flat).ToArray();
+            Assert.True(results.Nodes[0].Bounds.Top >= 0, "the result tree is laid out");
             PanelSession.Menu(results, "insertToolStripMenuItem");
             return true;
         });
@@ -607,7 +615,7 @@ public class PanelFieldTests
             UserInputField conclusion = s.Add(new UserInputField { Name = "Conclusion", DisplayText = "none" });
             s.Rs.Document.Select(Story.Main, 0, 0);
             UserInputField technique = s.Add(new UserInputField { Name = "Technique", DisplayText = "none" });
-            s.Helper.ReporSections.Refresh();
+            s.Helper.DocumentMapViewer.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Refresh").PerformClick();
             Assert.Equal(new[] { "Technique", "Conclusion" }, Texts(tree));
 
             Field selected = null;

@@ -196,10 +196,8 @@ namespace r2ReportingController.Controls
             }
             catch
             {
-                // EndUpdate is called only when an exception is caught. On a normal run, nothing
-                // in the shown code ends the BeginUpdate above.
-                TreeView.EndUpdate();
             }
+            TreeView.EndUpdate();
             TreeView.Visible = true;
             DisplayResultsTree(TreeView);
         }

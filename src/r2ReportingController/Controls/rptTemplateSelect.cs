@@ -74,7 +74,7 @@ namespace r2ReportingController.Controls
                 // if this window is visible, populate it, otherwise store the dataset so we can populate it when it becomes visible
                 if (this.Visible && mDSC != null)
                 {
-                    mPendingPopulate = true;
+                    mPendingPopulate = false;
                     if (tvTemplates != null)
                     {
                         this.tvTemplates.Nodes.Clear();

@@ -181,6 +181,7 @@ namespace Velneto.RISr2.ReportingController
             // documentMapViewer1
             // 
             this.documentMapViewer1.AccessibleName = "UI";
+            this.documentMapViewer1.ContextMenuStrip = this.contextMenuStrip1;
             this.documentMapViewer1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.documentMapViewer1.Location = new System.Drawing.Point(0, 0);
             this.documentMapViewer1.Name = "documentMapViewer1";
