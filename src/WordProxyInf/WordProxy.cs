@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using r2Common.Fields;
 using WordHost;
 
@@ -265,17 +264,7 @@ namespace WordProxyInf
     /// <summary>The main text as plain RTF.</summary>
     public string GetRTF()
     {
-      StringBuilder sb = new StringBuilder(@"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}");
-      foreach (char c in mDocument.GetText(Story.Main))
-      {
-        if (c == '\r') sb.Append(@"\par ");
-        else if (c == '\v') sb.Append(@"\line ");
-        else if (c == '\t') sb.Append(@"\tab ");
-        else if (c == '\\' || c == '{' || c == '}') sb.Append('\\').Append(c);
-        else if (c > 127) sb.Append(@"\u").Append((short)c).Append('?');
-        else sb.Append(c);
-      }
-      return sb.Append('}').ToString();
+      return Velneto.RISr2.r2Common.Word.ReportHelper.TextToRtf(mDocument.GetText(Story.Main));
     }
 
     #endregion
