@@ -1,19 +1,15 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using System.Xml.Linq;
 using Devices;
 using log4net.Appender;
 using log4net.Config;
 using log4net.Repository.Hierarchy;
 using Speech;
-using Velneto.RISr2.Configuration;
 using Velneto.RISr2.Datastore;
 using Velneto.RISr2.DataWindow.DataWindowBase;
 using Velneto.RISr2.Datastore.WebReference;
@@ -28,48 +24,6 @@ using WordHost;
 using WordProxyInf;
 using Xunit;
 using Mode = Velneto.RISr2.ReportingController.ReportingDirector.ReportingMode;
-
-/// <summary>Records the director's public static events as "Name" or "Name(args)" until disposed.</summary>
-sealed class DirectorEvents : IDisposable
-{
-    private readonly List<string> mRaised = new List<string>();
-    private readonly List<Action> mRemove = new List<Action>();
-
-    public DirectorEvents()
-    {
-        MethodInfo add = typeof(DirectorEvents).GetMethod("Add", BindingFlags.NonPublic | BindingFlags.Instance);
-        foreach (EventInfo e in typeof(ReportingDirector).GetEvents(BindingFlags.Public | BindingFlags.Static))
-        {
-            ParameterExpression[] ps = e.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-            Delegate d = Expression.Lambda(e.EventHandlerType, Expression.Call(Expression.Constant(this), add, Expression.Constant(e.Name),
-                Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object))))), ps).Compile();
-            e.AddEventHandler(null, d);
-            mRemove.Add(() => e.RemoveEventHandler(null, d));
-        }
-    }
-
-    private void Add(string aName, object[] aArgs)
-    {
-        IEnumerable<object> args = aArgs.Where(a => a is string || a is string[] || a is int).SelectMany(a => a as string[] ?? new[] { a });
-        lock (mRaised) mRaised.Add(args.Any() ? aName + "(" + string.Join(",", args) + ")" : aName);
-    }
-
-    /// <summary>The events raised so far (other than the director's own set-up signal).</summary>
-    public string[] Raised
-    {
-        get { lock (mRaised) return mRaised.Where(r => r != "SetReportingControlEvent").ToArray(); }
-    }
-
-    public void Clear()
-    {
-        lock (mRaised) mRaised.Clear();
-    }
-
-    public void Dispose()
-    {
-        mRemove.ForEach(r => r());
-    }
-}
 
 /// <summary>The director as the host drives it: start-up, settings, the device, speech and temporary files (jobs 1, 2, 4, 5, 17).</summary>
 public class DirectorTests : IDisposable
@@ -113,14 +67,6 @@ public class DirectorTests : IDisposable
         return mLog.GetEvents().Any(e => e.RenderedMessage.StartsWith(aId));
     }
 
-    private static void SetSetting(string aName, string aValue)
-    {
-        XDocument settings = XDocument.Load(TestHost.Config.FilePath);
-        settings.Root.Elements("setting").Single(e => (string)e.Attribute("name") == aName).SetAttributeValue("value", aValue);
-        settings.Save(TestHost.Config.FilePath);
-        SystemConfiguration.Load(TestHost.Config.FilePath);
-    }
-
     private static readonly FieldInfo sPeripheral = typeof(ReportingDirector).GetField("mPeripheralControl", BindingFlags.NonPublic | BindingFlags.Instance);
 
     /// <summary>Speech for a user, with the sample exam opened as the host does and its recorder recording.</summary>
@@ -129,14 +75,8 @@ public class DirectorTests : IDisposable
         mDirector.InitializeReport(Mode.PHILIPS_SPEECH);
         Assert.True(mDirector.InitializePhilips("<profile/>", "drsmith"));
         mDirector.InitRecognizers();
-        aContext = TestHost.SampleExam();
-        string alias = aContext.DSC.ppsDetail.PPS[0].PPS_KEY.ToString();
-        SoundRecorder recorder = new SoundRecorder(mDirector.ProvideRecordingSystem(aContext.DSC, Mode.PHILIPS_SPEECH));
-        recorder.open(mTemp + "R" + alias + ".wav", alias);
-        aReport = mDirector.ProvideReportingSystem(aContext.DSC.reportDetail);
-        aReport.Open(mTemp + "R" + alias + ".doc", null, "");
-        mDirector.RegisterNewReportingFile(aReport.FileName, alias);
-        mDirector.SetActiveDocument(alias, recorder, aReport, aContext);
+        SoundRecorder recorder;
+        aContext = TestHost.OpenSampleExam(Mode.PHILIPS_SPEECH, out recorder, out aReport);
         Assert.True(recorder.record());
         mEvents.Clear();
         return recorder;
@@ -176,10 +116,10 @@ public class DirectorTests : IDisposable
         Assert.False(dictation || speech);
 
         mEngine.Installed = AudioDevice.Instance.Present = true;
-        SetSetting("SMEnabledSite", "false");
+        TestHost.SetSetting("setting", "SMEnabledSite", "false");
         mDirector.DependencyCheck(out dictation, out speech);
         Assert.True(dictation && !speech);
-        SetSetting("ExternalReportingUser", "true");
+        TestHost.SetSetting("setting", "ExternalReportingUser", "true");
         mDirector.DependencyCheck(out dictation, out speech);
         Assert.False(dictation || speech);
     }
@@ -216,7 +156,7 @@ public class DirectorTests : IDisposable
         mDirector.SyncAuto = false;
         Assert.True(init());
         Assert.True(Logged("100447"));
-        SetSetting("SMSyncAutoOnSwitchUser", "false");
+        TestHost.SetSetting("setting", "SMSyncAutoOnSwitchUser", "false");
         mDirector.FastUserSwitchInProgress = true;
         Assert.True(init());
         Assert.True(Logged("100446"));

@@ -5,10 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using System.Xml;
 using Infragistics.Win.UltraWinTree;
 using r2Common.Fields;
-using Velneto.RISr2.Configuration;
 using Velneto.RISr2.DataWindow.DataWindowBase;
 using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.DictationControl;
@@ -33,11 +31,10 @@ sealed class PanelSession : IDisposable
     public readonly Form Form = new Form { Width = 1000, Height = 750 };
     public readonly ReportingHelper Helper;
     public readonly ReportingDirector Director = ReportingDirector.getInstance();
-    public readonly List<string> Events = new List<string>();
+    public DirectorEvents Events;
     public RISContext Context;
     public IReportingSystem Rs;
     public SoundRecorder Recorder;
-    readonly List<Tuple<EventInfo, Delegate>> mWatched = new List<Tuple<EventInfo, Delegate>>();
 
     /// <summary>aSettings runs on the fresh settings before the panel is built.</summary>
     public PanelSession(Action aSettings = null)
@@ -57,47 +54,18 @@ sealed class PanelSession : IDisposable
         Director.InitializeReport(ReportingDirector.ReportingMode.PHILIPS_SPEECH);
     }
 
-    /// <summary>Sets a permission in the settings file and loads the settings again.</summary>
-    public static void Permission(string aResource, string aLevel)
-    {
-        XmlDocument doc = new XmlDocument();
-        doc.Load(TestHost.Config.FilePath);
-        ((XmlElement)doc.SelectSingleNode("//permission[@name='" + aResource + "']")).SetAttribute("value", aLevel);
-        doc.Save(TestHost.Config.FilePath);
-        SystemConfiguration.Load(TestHost.Config.FilePath);
-    }
-
     /// <summary>Opens the sample exam (changed by aChange) as the host does.</summary>
     public void Open(Action<DataSetContainer> aChange = null)
     {
-        string temp = TestHost.Config.TempStoragePath;
-        Context = TestHost.SampleExam();
-        aChange?.Invoke(Context.DSC);
-        string alias = Context.DSC.ppsDetail.PPS[0].PPS_KEY.ToString();
-        Recorder = new SoundRecorder(Director.ProvideRecordingSystem(Context.DSC, ReportingDirector.ReportingMode.PHILIPS_SPEECH));
-        Recorder.open(temp + "Report" + alias + ".wav", alias);
-        Rs = Director.ProvideReportingSystem(Context.DSC.reportDetail);
-        Rs.Open(temp + "Report" + alias + ".doc", null, "");
-        Director.RegisterNewReportingFile(Rs.FileName, alias);
-        Director.SetActiveDocument(alias, Recorder, Rs, Context);
+        Context = TestHost.OpenSampleExam(ReportingDirector.ReportingMode.PHILIPS_SPEECH, out Recorder, out Rs, aChange);
         Director.TreeBaseDrawObjects();
         Pump();
     }
 
-    /// <summary>Records the director's event as "Name arg,arg" in Events until Dispose.</summary>
+    /// <summary>Records the named director events in Events until Dispose.</summary>
     public void Watch(params string[] aEvents)
     {
-        foreach (string name in aEvents)
-        {
-            EventInfo e = typeof(ReportingDirector).GetEvent(name);
-            ParameterInfo[] ps = e.EventHandlerType.GetMethod("Invoke").GetParameters();
-            Delegate h = ps.Length == 0 ? new Action(() => Events.Add(name))
-                : ps[0].ParameterType == typeof(string) ? (Delegate)new Action<string>(a => Events.Add(name + " " + a))
-                : new Action<string[]>(a => Events.Add(name + " " + string.Join(",", a)));
-            h = Delegate.CreateDelegate(e.EventHandlerType, h.Target, h.Method);
-            e.AddEventHandler(null, h);
-            mWatched.Add(Tuple.Create(e, h));
-        }
+        Events = new DirectorEvents(aEvents);
     }
 
     /// <summary>Inserts the field at the cursor, then puts the cursor at the start of its text.</summary>
@@ -197,8 +165,7 @@ sealed class PanelSession : IDisposable
 
     public void Dispose()
     {
-        foreach (Tuple<EventInfo, Delegate> w in mWatched)
-            w.Item1.RemoveEventHandler(null, w.Item2);
+        Events?.Dispose();
         MessageBoxCS.Answer = null;
         if (Recorder != null && Recorder.isRecording)
             Recorder.stop();
@@ -226,7 +193,7 @@ public class PanelHelperTests
         {
             s.Watch("SetActiveReportCompleteEvent", "CloseReportCompleteEvent");
             s.Open();
-            Assert.Equal(new[] { "SetActiveReportCompleteEvent" }, s.Events);
+            Assert.Equal(new[] { "SetActiveReportCompleteEvent" }, s.Events.Raised);
             Assert.Equal(new List<decimal> { 501 }, s.Helper.StudyCodeKeys);
             Assert.True(s.Helper.AutoText.Enabled && s.Helper.StandardReport.Enabled && s.Helper.DecisionTree.Enabled && s.Helper.Template.Enabled);
             Assert.Equal(4, s.Helper.AutoText.TreeView.Nodes.Count);
@@ -234,7 +201,7 @@ public class PanelHelperTests
             Assert.Equal(new[] { "CT Chest" }, PanelSession.Texts(PanelSession.Find<TreeView>(s.Helper.DecisionTree, "msDecisionTree").Nodes));
 
             s.Director.Close(9001);
-            Assert.Equal("CloseReportCompleteEvent", s.Events.Last());
+            Assert.Equal("CloseReportCompleteEvent", s.Events.Raised.Last());
             Assert.Null(s.Director.ReportingSystem);
             s.Context = null;
         }
@@ -247,7 +214,7 @@ public class PanelHelperTests
         {
             s.Watch("SetActiveReportCompleteEvent");
             s.Open(d => d.ppsDetail.PPS[0].STATUS_KEY = TestHost.Config.ApprovedStatusKey);
-            Assert.Equal(new[] { "SetActiveReportCompleteEvent" }, s.Events);
+            Assert.Equal(new[] { "SetActiveReportCompleteEvent" }, s.Events.Raised);
             Assert.False(s.Helper.AutoText.Enabled || s.Helper.StandardReport.Enabled || s.Helper.DecisionTree.Enabled || s.Helper.Template.Enabled);
             Assert.Empty(PanelSession.Find<TreeView>(s.Helper.DecisionTree, "msDecisionTree").Nodes);
             s.Tab("tabPageAutoText");
@@ -282,7 +249,7 @@ public class PanelHelperTests
             p.ShowSA = false;
             p.ReportTabBodyFontSize = 10;
             p.saveUserPreferences(true);
-            PanelSession.Permission("UI.PPS.ReportingHelper.VoiceCommands.OpenForm", "Deny");
+            TestHost.SetSetting("permission", "UI.PPS.ReportingHelper.VoiceCommands.OpenForm", "Deny");
         }))
         {
             Assert.Equal(new[] { "tabPageDecisionTree", "tabPageAutoText" }, s.Tabs.TabPages.Cast<TabPage>().Select(p => p.Name));
@@ -376,7 +343,7 @@ public class PanelListTests
             string file = ReportingSettings.ReportingAutoTextPath + "AT101.doc";
             Assert.Equal(File.ReadAllBytes(TestHost.Config.DataFolder + "AutoTexts/AT101.doc"), File.ReadAllBytes(file));
             Assert.Equal(File.ReadAllText(TestHost.Config.DataFolder + "AutoTexts/AT101.xml"), File.ReadAllText(Path.ChangeExtension(file, ".xml")));
-            Assert.Equal(new[] { "InsertAutoTextEvent " + file + ",False,true" }, s.Events);
+            Assert.Equal(new[] { "InsertAutoTextEvent(" + file + ",False,true)" }, s.Events.Raised);
         }
     }
 
@@ -439,7 +406,7 @@ public class PanelListTests
             TreeView tv = s.Helper.StandardReport.TreeView;
             Assert.Equal(new[] { "Normal (organisation)", "Normal chest (organisation)", "Normal CT chest (added by me)", "Normal study (added by me)" }, PanelSession.Texts(tv.Nodes));
             s.Helper.StandardReport.Insert(tv.Nodes[2].Name, true, false);
-            Assert.Equal(new[] { "InsertNormalEvent 201", "InsertNormalCompletedEvent" }, s.Events);
+            Assert.Equal(new[] { "InsertNormalEvent(201)", "InsertNormalCompletedEvent" }, s.Events.Raised);
         }
     }
 
@@ -481,7 +448,7 @@ public class PanelListTests
             Assert.Equal(new[] { "Normal chest (added by me)", "All Personal", "  CT Chest", "    Normal chest", "    Chest comparison",
                 "Chest comparison", "All Organizational", "  CT Chest" }, Search(s.Helper.AutoText, "CHEST"));
             Assert.Equal(new[] { "Normal CT chest (added by me)", "All Personal", "  CT Chest", "    Normal CT chest" }, Search(s.Helper.StandardReport, " ct "));
-            Assert.Equal(new[] { "InsertAutoTextEvent " + ReportingSettings.ReportingAutoTextPath + "AT101.doc,False,true", "InsertNormalEvent 201", "InsertNormalCompletedEvent" }, s.Events);
+            Assert.Equal(new[] { "InsertAutoTextEvent(" + ReportingSettings.ReportingAutoTextPath + "AT101.doc,False,true)", "InsertNormalEvent(201)", "InsertNormalCompletedEvent" }, s.Events.Raised);
         }
     }
 
@@ -500,7 +467,7 @@ public class PanelListTests
             PanelSession.Menu(tv, "insertToolStripMenuItem");
             tv.SelectedNode = tv.Nodes[0].Nodes[1];
             PanelSession.Menu(tv, "insertToolStripMenuItem");
-            Assert.Equal(new[] { "InsertNormalEvent 204", "InsertNormalCompletedEvent" }, s.Events);
+            Assert.Equal(new[] { "InsertNormalEvent(204)", "InsertNormalCompletedEvent" }, s.Events.Raised);
 
             s.Tab("tabPageAutoText");
             s.Helper.DecisionTree.Populate(new List<decimal> { 502 });
@@ -523,7 +490,7 @@ public class PanelListTests
             Assert.Equal(new[] { "(501) CT Chest - CT chest standard", "Chest series - Chest series standard" }, PanelSession.Texts(tv.Nodes));
             tv.SelectedNode = tv.Nodes[1];
             PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
-            Assert.Equal(new[] { "InsertTemplateEvent 802", "InsertTemplateCompletedEvent" }, s.Events);
+            Assert.Equal(new[] { "InsertTemplateEvent(802)", "InsertTemplateCompletedEvent" }, s.Events.Raised);
         }
     }
 
@@ -554,7 +521,7 @@ public class PanelListTests
             string replace = "Would you like to replace the current document with the selected template?";
             Assert.Equal(new[] { "You cannot change the template on a report that contains an addendum.",
                 "You cannot change the template on an exam that has been signed off.", replace, replace }, asked);
-            Assert.Equal(new[] { "InsertTemplateEvent 801", "InsertTemplateCompletedEvent" }, s.Events);
+            Assert.Equal(new[] { "InsertTemplateEvent(801)", "InsertTemplateCompletedEvent" }, s.Events.Raised);
         }
     }
 }

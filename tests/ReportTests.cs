@@ -14,7 +14,6 @@ using Velneto.RISr2.PhilipsRecodingSystem;
 using Velneto.RISr2.r2Common.Event_Handlers.EventHandlers;
 using Velneto.RISr2.r2SmControl;
 using Velneto.RISr2.ReportingController;
-using Velneto.RISr2.UI.Main_Components.DataWindowViewers;
 using Story = WordHost.Story;
 using WordProxyInf;
 using Xunit;
@@ -113,9 +112,7 @@ public class ReportFilesTests
         Assert.Null(director.ProvideReportingSystem(rd));
         // Without a report the settings' ReportingType decides.
         Assert.NotNull(director.ProvideReportingSystem(null));
-        string settings = TestHost.Config.FilePath;
-        File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"ReportingType\" value=\"XML\"", "\"ReportingType\" value=\"PDF\""));
-        Velneto.RISr2.Configuration.SystemConfiguration.Load(settings);
+        TestHost.SetSetting("setting", "ReportingType", "PDF");
         Assert.Null(director.ProvideReportingSystem(null));
     }
 
@@ -246,34 +243,28 @@ public class ReportFieldNavigationTests : IDisposable
     Field mAge, mFindings, mConclusion;
 
     /// <summary>
-    /// Opens the sample exam as the host does, on the report
+    /// Opens the sample exam as the host does, then writes the report
     /// "History: [..]\rFindings: [..]\rConclusion: [..]" with a data field, a user input and a jump point.
     /// </summary>
     public ReportFieldNavigationTests()
     {
         TestHost.Reset();
-        string temp = TestHost.Config.TempStoragePath;
         mDirector = ReportingDirector.getInstance();
         // Re-activating the open alias would keep its report: close whatever was left open.
         if (mDirector.ReportingFileAlias != "") mDirector.Close(decimal.Parse(mDirector.ReportingFileAlias));
-        mDirector.TempStoragePath = temp;
+        mDirector.TempStoragePath = TestHost.Config.TempStoragePath;
         mDirector.InitializeReportingControl(false);
         RISDataStore.getInstance().LookupTableChanged -= mDirector.ReportingDirector_LookupTableChanged;
-        RISContext exam = TestHost.SampleExam();
-        string alias = exam.DSC.ppsDetail.PPS[0].PPS_KEY.ToString();
-        mRecorder = new SoundRecorder(mDirector.ProvideRecordingSystem(exam.DSC, Mode.PHILIPS));
-        File.WriteAllBytes(temp + alias + ".wav", new byte[44 + 8 * 2000]);
-        mRecorder.open(temp + alias + ".wav", alias);
-        mReport = mDirector.ProvideReportingSystem(exam.DSC.reportDetail);
-        mReport.Open(temp + alias + ".doc", null, "");
+        TestHost.OpenSampleExam(Mode.PHILIPS, out mRecorder, out mReport);
+        // Two seconds of audio, opened again for the recorder to take its length.
+        File.WriteAllBytes(mRecorder.filename, new byte[44 + 8 * 2000]);
+        mRecorder.open(mRecorder.filename, mRecorder.alias);
         mReport.Document.Replace(Story.Main, 0, 0, "History: \rFindings: \rConclusion: ");
         // Inserted from the end, so that no field ends where the next one is typed.
         mConclusion = Insert(new JumpPointField { Name = "Conclusion", NamePhonetic = "impression", DisplayText = "..." }, "Conclusion: ");
         mFindings = Insert(new UserInputField { Name = "Findings", DisplayText = "..." }, "Findings: ");
         mAge = Insert(new DataField { Name = "Age", DisplayText = "42", DataWindow = "PATIENT", XPathExpression = "AGE" }, "History: ");
         mReport.Document.Select(Story.Main, 0, 0);
-        mDirector.RegisterNewReportingFile(mReport.FileName, alias);
-        mDirector.SetActiveDocument(alias, mRecorder, mReport, exam);
     }
 
     public void Dispose()
