@@ -47,7 +47,7 @@ namespace WordProxyInf
     public void Open(string aFileName, byte[] aDocument, string aMap)
     {
       if (aDocument != null) File.WriteAllBytes(aFileName, aDocument);
-      mDocument = File.Exists(aFileName) ? Document.Open(aFileName) : new Document { FullName = aFileName };
+      mDocument = File.Exists(aFileName) ? Document.Open(aFileName) : new Document();
       mFileName = aFileName;
       DocumentMap = string.IsNullOrEmpty(aMap) ? new DocumentMap() : DocumentMap.Deserialize(aMap);
     }

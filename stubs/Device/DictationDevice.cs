@@ -8,7 +8,6 @@ namespace Devices
     public enum DeviceKind
     {
         SpeechMike,
-        FootPedal,
         Simulated
     }
 

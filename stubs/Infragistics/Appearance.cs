@@ -17,8 +17,6 @@ namespace Infragistics.Win
 
     public enum DefaultableBoolean
     {
-        Default,
-        True,
         False
     }
 

@@ -13,12 +13,6 @@ namespace Infragistics.Win.UltraWinTree
 
     public class CancelableNodeEventArgs : CancelEventArgs
     {
-        public CancelableNodeEventArgs(UltraTreeNode node)
-        {
-            TreeNode = node;
-        }
-
-        public UltraTreeNode TreeNode { get; private set; }
     }
 
     public class UltraTree : Control, ISupportInitialize
@@ -122,7 +116,7 @@ namespace Infragistics.Win.UltraWinTree
         {
             if (BeforeCollapse != null)
             {
-                CancelableNodeEventArgs args = new CancelableNodeEventArgs((UltraTreeNode)e.Node.Tag);
+                CancelableNodeEventArgs args = new CancelableNodeEventArgs();
                 BeforeCollapse(this, args);
                 e.Cancel = args.Cancel;
             }

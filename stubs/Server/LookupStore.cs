@@ -10,7 +10,6 @@ namespace RISServer
     /// <summary>The stored content of one auto text: the document bytes (null when it has none) and its document map XML.</summary>
     public class AutoTextContent
     {
-        public decimal AutoTextKey;
         public byte[] Doc;
         public string Map;
     }
@@ -66,7 +65,6 @@ namespace RISServer
                 string file = Path.Combine(Folder, "AutoTexts", "AT" + key);
                 return new AutoTextContent
                 {
-                    AutoTextKey = key,
                     Doc = File.Exists(file + ".doc") ? File.ReadAllBytes(file + ".doc") : null,
                     Map = File.Exists(file + ".xml") ? File.ReadAllText(file + ".xml") : null
                 };

@@ -31,17 +31,14 @@ namespace Speech
         /// <summary>The engine's tools (wizards, trainers) run so far, by name.</summary>
         public readonly List<string> ToolsRun = new List<string>();
 
-        public string User, Profile, Context;
         public bool CommandActive, DictationActive, Listening, AutoPunctuation;
 
         /// <summary>A phrase was recognised: its text, and whether it is a command.</summary>
         public event Action<string, bool> Recognized;
 
-        public bool LoadProfile(string aUser, string aProfile)
+        public bool LoadProfile(string aUser)
         {
             if (!Installed || string.IsNullOrEmpty(aUser)) return false;
-            User = aUser;
-            Profile = aProfile;
             return true;
         }
 
@@ -54,10 +51,9 @@ namespace Speech
         }
 
         /// <summary>Syncs the cached profiles for a recognition context (topic).</summary>
-        public bool SynchronizeCache(string aContext)
+        public bool SynchronizeCache()
         {
             if (!ServerOnline) return false;
-            Context = aContext;
             return true;
         }
 
@@ -92,7 +88,7 @@ namespace Speech
         }
 
         /// <summary>Writes the audio without its command parts; the stand-in's audio has none.</summary>
-        public void CleanWave(string aSrrFile, string aInFile, string aOutFile)
+        public void CleanWave(string aInFile, string aOutFile)
         {
             File.Copy(aInFile, aOutFile, true);
         }

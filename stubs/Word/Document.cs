@@ -41,8 +41,6 @@ namespace WordHost
 
     public List<Bookmark> Bookmarks { get; } = new List<Bookmark>();
 
-    public string FullName { get; set; }
-
     public bool ReadOnly { get; set; }
 
     public bool Saved { get; set; } = true;
@@ -97,7 +95,7 @@ namespace WordHost
 
     public static Document Open(string aPath)
     {
-      Document doc = new Document { FullName = aPath };
+      Document doc = new Document();
       using (WordprocessingDocument pkg = WordprocessingDocument.Open(aPath, false))
       {
         MainDocumentPart main = pkg.MainDocumentPart;
@@ -156,7 +154,6 @@ namespace WordHost
             new W.DocumentProtection { Edit = W.DocumentProtectionValues.ReadOnly, Enforcement = true });
         }
       }
-      FullName = aPath;
       Saved = true;
     }
 

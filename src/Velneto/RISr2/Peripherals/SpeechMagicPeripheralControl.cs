@@ -5,7 +5,6 @@ namespace Velneto.RISr2.Peripherals
     public enum AudioControlDeviceType
     {
         SpeechMike,
-        FootPedal,
         Simulated
     }
 

@@ -144,7 +144,7 @@ namespace Velneto.RISr2.r2SmControl
 
         public bool LoadProfile(string aXmlProfile, string aUser)
         {
-            if (!mEngine.LoadProfile(aUser, aXmlProfile))
+            if (!mEngine.LoadProfile(aUser))
             {
                 RaiseErrorEvent?.Invoke("The speech profile of " + aUser + " could not be loaded.");
                 return false;
@@ -166,7 +166,7 @@ namespace Velneto.RISr2.r2SmControl
 
         public void SynchronizeCache(string aContext)
         {
-            mEngine.SynchronizeCache(aContext);
+            mEngine.SynchronizeCache();
         }
 
         public void IsTrainingPossibleReportingMenu()
@@ -245,7 +245,7 @@ namespace Velneto.RISr2.r2SmControl
 
         public void CleanWaveFile(string aSRR, string aInFile, string aOutFile)
         {
-            mEngine.CleanWave(aSRR, aInFile, aOutFile);
+            mEngine.CleanWave(aInFile, aOutFile);
         }
 
         public void QueueNonVocalCommand(SpeechMagicNonVocalCommand aCommand)
