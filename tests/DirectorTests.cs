@@ -394,18 +394,24 @@ public class DirectorTests : IDisposable
     }
 
     [Fact]
-    public void RemoveReportingFilesAndCleanUp_DeleteTempPdf_CleanUpEndsSpeech()
+    public void RemoveReportingFilesAndCleanUp_DeleteTheExamFiles_CleanUpEndsSpeech()
     {
         IReportingSystem report;
         RISContext context;
         StartSpeech(out report, out context);
         string pdf = mTemp + "temp.pdf";
-        File.WriteAllText(pdf, "");
+        string[] exam = new[] { ".wav", ".srr", ".pdf", ".doc" }.Select(e => mTemp + "R9001_1" + e).ToArray();
+        string other = mTemp + "R9002_1.wav";
+        foreach (string file in exam.Concat(new[] { pdf, other }))
+            File.WriteAllText(file, "");
         mDirector.RemoveReportingFiles("9001");
         Assert.False(File.Exists(pdf));
+        Assert.DoesNotContain(exam, File.Exists);
+        Assert.True(File.Exists(other));
         File.WriteAllText(pdf, "");
         mDirector.CleanUp();
         Assert.False(File.Exists(pdf));
+        Assert.False(File.Exists(other));
         Assert.False(mEngine.Recognize("sign report"));
     }
 }

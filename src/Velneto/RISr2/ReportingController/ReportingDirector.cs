@@ -2552,8 +2552,8 @@ namespace Velneto.RISr2.ReportingController
 		}
 
 		/// <summary>
-		/// Looks up the reporting files of an alias in the temporary storage
-		/// and removes the temporary pdf file.
+		/// Removes the reporting files of an alias and the temporary pdf file
+		/// from the temporary storage.
 		/// </summary>
 		/// <param name="aAlias"></param>
 		public void RemoveReportingFiles(string aAlias, string searchPatternPrefix, string searchPatternPostfix)
@@ -2573,15 +2573,19 @@ namespace Velneto.RISr2.ReportingController
 						switch(strExtension)
 						{
 							case ".wav":
+								File.Delete(sFile);
 								break;
 			
 							case ".srr":
+								File.Delete(sFile);
 								break;
 			
 							case ".pdf":
+								File.Delete(sFile);
 								break;
 				
 							case ".doc":
+								File.Delete(sFile);
 								break;
 						}
 					}
