@@ -191,7 +191,7 @@ public class PanelHelperTests
     {
         using (PanelSession s = new PanelSession())
         {
-            s.Watch("SetActiveReportCompleteEvent", "CloseReportCompleteEvent");
+            s.Watch("SetActiveReportCompleteEvent", "CloseReportCompleteEvent", "PlayPressedEvent");
             s.Open();
             Assert.Equal(new[] { "SetActiveReportCompleteEvent" }, s.Events.Raised);
             Assert.Equal(new List<decimal> { 501 }, s.Helper.StudyCodeKeys);
@@ -203,7 +203,13 @@ public class PanelHelperTests
             s.Director.Close(9001);
             Assert.Equal("CloseReportCompleteEvent", s.Events.Raised.Last());
             Assert.Null(s.Director.ReportingSystem);
-            s.Context = null;
+
+            // A saved, approved report opened without speech switches the pedal off.
+            File.WriteAllText(TestHost.Config.DataFolder + "Exam/ReportDetail.xml", "<ReportDetail><REPORT REPORT_KEY=\"55\" FORMAT=\"XML\" /></ReportDetail>");
+            s.Director.ResetSpeechMagic();
+            s.Context = TestHost.OpenSampleExam(ReportingDirector.ReportingMode.PHILIPS, out s.Recorder, out s.Rs, d => d.ppsDetail.PPS[0].STATUS_KEY = TestHost.Config.ApprovedStatusKey);
+            Devices.DictationDevice.Instance.Click(Devices.DeviceButton.Play);
+            Assert.DoesNotContain("PlayPressedEvent", s.Events.Raised);
         }
     }
 
@@ -500,6 +506,8 @@ public class PanelListTests
         using (PanelSession s = new PanelSession())
         {
             s.Watch("InsertTemplateEvent", "InsertTemplateCompletedEvent");
+            // A saved report (REPORT_KEY > 0) loaded from the exam's files.
+            File.WriteAllText(TestHost.Config.DataFolder + "Exam/ReportDetail.xml", "<ReportDetail><REPORT REPORT_KEY=\"55\" FORMAT=\"XML\" /></ReportDetail>");
             s.Open();
             s.Tab("tabPageAutoText");
             TreeView tv = PanelSession.Find<TreeView>(s.Helper.Template, "tvTemplates");
@@ -514,7 +522,6 @@ public class PanelListTests
             report.VERIFIED1_BY_RESOURCE_ID_KEY = 5;
             PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
             report.SetVERIFIED1_BY_RESOURCE_ID_KEYNull();
-            report.AcceptChanges();
             PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
             answer = DialogResult.Yes;
             PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");

@@ -33,6 +33,10 @@ namespace Velneto.RISr2.DataWindow.DataWindowBase
             if (!File.Exists(file))
                 return null;
             dataSet.ReadXml(file, System.Data.XmlReadMode.IgnoreSchema);
+            // The stored rows load unchanged; a report never saved (REPORT_KEY -1) stays a new row.
+            dataSet.AcceptChanges();
+            foreach (System.Data.DataRow row in (dataSet as ReportDetail)?.REPORT.Select("REPORT_KEY = -1") ?? new System.Data.DataRow[0])
+                row.SetAdded();
             return dataSet;
         }
     }
