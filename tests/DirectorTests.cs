@@ -373,9 +373,12 @@ public class DirectorTests : IDisposable
         mDirector.VolumeMeterEnable(false);
         AudioDevice.Instance.SetLevel(40);
         Assert.DoesNotContain(mEvents.Raised, e => e.StartsWith("SetVolumeEvent"));
+        // Enabling again, as after the start-up's subscription, still gives one event per level.
+        mDirector.VolumeMeterEnable(true);
         mDirector.VolumeMeterEnable(true);
         AudioDevice.Instance.SetLevel(40);
-        Assert.Single(mEvents.Raised, e => e.StartsWith("SetVolumeEvent(40"));
+        AudioDevice.Instance.SetLevel(60);
+        Assert.Equal(new[] { "SetVolumeEvent(40,0)", "SetVolumeEvent(60,0)" }, mEvents.Raised.Where(e => e.StartsWith("SetVolumeEvent")));
     }
 
     [Fact]

@@ -1092,8 +1092,8 @@ namespace Velneto.RISr2.ReportingController
 		//set the appropriate event handler for the system
 		public void VolumeMeterEnable(bool aEnable)
 		{
+			IRecordingSystem.OnSetVolume -= DoSetVolume;
 			if(aEnable)IRecordingSystem.OnSetVolume += DoSetVolume;
-			else IRecordingSystem.OnSetVolume -= DoSetVolume;
 		}
 
 
