@@ -38,6 +38,8 @@ static class Program
         SystemConfiguration config = (SystemConfiguration)GUIConfiguration.getInstance();
         SubscribeAll();
 
+        // The helper panel exists before the director starts, so that it receives the director.
+        ReportingHelper helper = ReportingHelper.getInstance();
         ReportingDirector director = ReportingDirector.getInstance();
         director.TempStoragePath = config.TempStoragePath;
         director.DependencyCheck(out bool dictationInstalled, out bool speechInstalled);
@@ -46,7 +48,6 @@ static class Program
         director.InitializeReport(mode);
 
         Form main = new Form { Text = "RIS - reporting", Width = 1000, Height = 750 };
-        ReportingHelper helper = ReportingHelper.getInstance();
         helper.Dock = DockStyle.Right;
         helper.Width = 320;
         main.Controls.Add(helper);
