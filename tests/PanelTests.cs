@@ -393,6 +393,9 @@ public class PanelListTests
             AutoText.AUTO_TEXTRow row = stored.AUTO_TEXT.Cast<AutoText.AUTO_TEXTRow>().Single(r => r.NAME == "Lungs clear");
             Assert.Equal(new object[] { 303m, 1001m, 1m, "The lungs are clear." }, new object[] { row.AUTO_TEXT_KEY, row.OWNER_PERSON_KEY, row.AUTO_TEXT_TYPE_KEY, row.TEXT });
             Assert.Equal(1001m, row.GetAUTO_TEXT_X_PERSONRows().Single().RADIOLOGIST_PERSON_KEY);
+            // Saved without a phonetic: no empty voice command.
+            Assert.True(row.IsPHONETICNull());
+            Assert.DoesNotContain("", Speech.SpeechEngine.Instance.Grammar);
         }
     }
 

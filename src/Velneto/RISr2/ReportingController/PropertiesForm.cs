@@ -66,7 +66,7 @@ namespace Velneto.RISr2.ReportingController
                 ds.AUTO_TEXT_X_PERSON.AddAUTO_TEXT_X_PERSONRow(link);
             }
             mRow.NAME = txtName.Text;
-            mRow.PHONETIC = txtPhonetic.Text;
+            mRow["PHONETIC"] = txtPhonetic.Text == "" ? (object)DBNull.Value : txtPhonetic.Text;
             mRow.TEXT = txtText.Text;
             RISDataStore.getInstance().updateLookupTable(ds);
         }
