@@ -9,6 +9,7 @@ using Devices;
 using log4net.Appender;
 using log4net.Config;
 using log4net.Repository.Hierarchy;
+using r2Common.Fields;
 using Speech;
 using Velneto.RISr2.Datastore;
 using Velneto.RISr2.DataWindow.DataWindowBase;
@@ -290,13 +291,33 @@ public class DirectorTests : IDisposable
     {
         IReportingSystem report;
         RISContext context;
-        StartSpeech(out report, out context);
+        SoundRecorder recorder = StartSpeech(out report, out context);
         mEngine.Recognize("sign report");
         mEngine.Recognize("press enter");
         mDirector.ChangeRecognizer("Command");
         Assert.False(mEngine.Recognize("no acute findings"));
         Assert.Equal(new[] { "ShowCommandEvent(sign report)", "SignReportEvent", "ShowCommandEvent(press enter)", "SendKeysEvent({ENTER})", "RecognizerChangedEvent(Command)" },
             mEvents.Raised);
+
+        // The report saved with a voice enabled jump point (not inserted in this session) and opened
+        // again is reached by its phonetic right after SetActiveDocument.
+        Field size = new JumpPointField { Name = "Size", NamePhonetic = "measure", DisplayText = "..." };
+        report.InsertField(ref size);
+        ((JumpPointField)size).VoiceEnabled = true;
+        report.Save();
+        mDirector.Close(9001);
+        report.Open(report.FileName, null, report.DocumentMap.Serialize());
+        mDirector.RegisterNewReportingFile(report.FileName, "9001");
+        mDirector.SetActiveDocument("9001", recorder, report, context);
+        recorder.record();
+        mEngine.Recognize("go to measure");
+        Assert.Equal("...", report.Document.GetText(report.Document.Selection));
+        // One inserted as the field editor does is reached at once.
+        Field width = new JumpPointField { Name = "Width", NamePhonetic = "breadth", DisplayText = "...", VoiceEnabled = true };
+        report.InsertField(ref width);
+        report.Document.Select(Story.Main, 0, 0);
+        mEngine.Recognize("go to breadth");
+        Assert.Equal(width.Id, mDirector.GetCurrentSection());
     }
 
     [Fact]

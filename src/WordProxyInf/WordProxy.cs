@@ -16,6 +16,12 @@ namespace WordProxyInf
   {
     private const string BookmarkPrefix = "START";
 
+    /// <summary>
+    /// Raised by InsertField for a voice enabled jump point: its name, the bookmark to go to, its
+    /// phonetics (null without one), its display text, the document and the file.
+    /// </summary>
+    public static event Action<string, string, string[], string, object, string> VoiceEnabledJumpPointInserted;
+
     private Document mDocument;
     private string mFileName;
 
@@ -200,6 +206,9 @@ namespace WordProxyInf
       mDocument.AddBookmark(BookmarkPrefix + aField.Id, story, at, at + text.Length);
       aField.ReportText = aField.DisplayText ?? "";
       DocumentMap.Fields.Add(aField);
+      JumpPointField jump = aField as JumpPointField;
+      if (jump != null && jump.VoiceEnabled)
+        VoiceEnabledJumpPointInserted?.Invoke(jump.Name, BookmarkPrefix + jump.Id, jump.NamePhonetic == null ? null : new[] { jump.NamePhonetic }, jump.DisplayText, mDocument, mFileName);
       MoveToField(aField);
     }
 

@@ -1875,6 +1875,7 @@ namespace Velneto.RISr2.ReportingController
 			EventHelper.RegisterEvent(typeof(speechMagicInterface), "MoveToStartOfFieldEvent", new EventHandler(MoveToStartOfField));
 			EventHelper.RegisterEvent(typeof(speechMagicInterface), "MoveToNextEndEvent", new EventHandler(MoveToNextEndOfField));
 			EventHelper.RegisterEvent(typeof(speechMagicInterface), "DeleteFieldEvent", new EventHandler(DeleteField));
+			EventHelper.RegisterEvent(typeof(WordProxy), "VoiceEnabledJumpPointInserted", new Action<string, string, string[], string, object, string>(InsertJumpPoint));
 
 			EventHelper.RegisterEvent(typeof(speechMagicInterface), "BeforeRecording", new EventHandler(DoBeforeRecording));
 			EventHelper.RegisterEvent(typeof(speechMagicInterface), "BeforeStopRecording", new EventHandler(DoBeforeStopRecording));

@@ -95,6 +95,7 @@ namespace Velneto.RISr2.r2SmControl
         private bool mRecognizersReady;
         private string mUser;
         private string mAlias;
+        private IReportingSystem mReportingSystem;
 
         /// <summary>A microphone level below this, while recording, counts as an audio error.</summary>
         public int mAudioWarningThreshold;
@@ -103,8 +104,17 @@ namespace Velneto.RISr2.r2SmControl
         /// <summary>The folder of the reporting files (set by the director).</summary>
         public string TempStoragePath;
         public EditModeType EditMode = EditModeType.Correction;
-        /// <summary>The report the dictation is typed into.</summary>
-        public IReportingSystem ReportingSystem;
+
+        /// <summary>The report the dictation is typed into; its voice enabled jump points make the "go to" grammar.</summary>
+        public IReportingSystem ReportingSystem
+        {
+            get { return mReportingSystem; }
+            set
+            {
+                mReportingSystem = value;
+                RebuildNamedFieldGrammar();
+            }
+        }
 
         public static speechMagicInterface getInstance()
         {
