@@ -341,7 +341,14 @@ public class DirectorTests : IDisposable
         RISContext context;
         SoundRecorder recorder = StartSpeech(out report, out context);
         mEngine.Recognize("no acute findings");
-        recorder.stop();
+        // Report 9002 opened (which stops this recording) and dictated, then this one again: each has its own recognition.
+        SoundRecorder other;
+        IReportingSystem otherReport;
+        TestHost.OpenSampleExam(Mode.PHILIPS_SPEECH, out other, out otherReport, d => d.ppsDetail.PPS[0].PPS_KEY = 9002);
+        other.record();
+        mEngine.Recognize("heart normal");
+        mDirector.SetActiveDocument("9001", recorder, report, context);
+        Assert.Equal(new[] { "heart normal" }, File.ReadAllLines(Path.ChangeExtension(other.filename, ".srr")));
         DataSetContainer dsc = context.DSC;
         dsc.dictationDetail = new DictationDetail();
         dsc.dictationDetail.DICTATION.AddDICTATIONRow(1);
@@ -349,7 +356,7 @@ public class DirectorTests : IDisposable
         Assert.Same(dsc, mDirector.GatherSpeechReportingFilesForSave(dsc, recorder.filename));
         Assert.Equal(1, dsc.dictationDetail.RECOGNITION_SM.Count);
         Assert.Equal(File.ReadAllBytes(srr), dsc.dictationDetail.RECOGNITION_SM[0].SRR_DATA);
-        Assert.Contains("no acute findings", File.ReadAllText(srr));
+        Assert.Equal(new[] { "no acute findings" }, File.ReadAllLines(srr));
         Assert.Equal(report.DocumentMap.Serialize(), dsc.reportDetail.REPORT[0].MAP);
 
         // Without the .srr the saved row is deleted; an unchanged report keeps its map.

@@ -32,6 +32,12 @@ namespace Velneto.RISr2.r2SmControl
             public string Text;
         }
 
+        /// <summary>An alias's dictation, and what ScratchThat took back from it.</summary>
+        private class Recognition
+        {
+            public readonly List<Dictated> Dictated = new List<Dictated>(), Scratched = new List<Dictated>();
+        }
+
         #region Events
 
         public static event StringEventHandler InsertAutoText, InsertNormal;
@@ -89,12 +95,12 @@ namespace Velneto.RISr2.r2SmControl
         private readonly SpeechEngine mEngine = SpeechEngine.Instance;
         private readonly List<VoiceCommand> mVoiceCommands = new List<VoiceCommand>();
         private readonly List<string> mNamedFields = new List<string>();
-        private readonly List<Dictated> mDictated = new List<Dictated>();
-        private readonly List<Dictated> mScratched = new List<Dictated>();
+        private readonly Dictionary<string, Recognition> mRecognitions = new Dictionary<string, Recognition> { { "", new Recognition() } };
         private readonly Queue<SpeechMagicNonVocalCommand> mQueued = new Queue<SpeechMagicNonVocalCommand>();
         private bool mRecognizersReady;
         private string mUser;
-        private string mAlias;
+        /// <summary>The alias recorded last, or opened since while none records ("" before any); Current is its recognition.</summary>
+        private string mAlias = "";
         private IReportingSystem mReportingSystem;
 
         /// <summary>A microphone level below this, while recording, counts as an audio error.</summary>
@@ -215,15 +221,15 @@ namespace Velneto.RISr2.r2SmControl
         public override void openNew(string aFile, string aAlias)
         {
             base.openNew(aFile, aAlias);
-            mAlias = aAlias;
-            mDictated.Clear();
-            mScratched.Clear();
+            if (!IsRecording()) mAlias = aAlias;
+            mRecognitions[aAlias] = new Recognition();
         }
 
         public override bool record(string aAlias)
         {
             if (Stream(aAlias) == null) return false;
             BeforeRecording?.Invoke(this, EventArgs.Empty);
+            mAlias = aAlias;
             mEngine.Listening = base.record(aAlias);
             return mEngine.Listening;
         }
@@ -237,8 +243,14 @@ namespace Velneto.RISr2.r2SmControl
             if (!recording || IsRecording()) return;
             mEngine.Listening = false;
             string srr = SrrFile(mAlias);
-            if (srr != null) File.WriteAllLines(srr, mDictated.Select(d => d.Text.Trim()));
+            if (srr != null) File.WriteAllLines(srr, Current.Dictated.Select(d => d.Text.Trim()));
             while (mQueued.Count > 0) Run(mQueued.Dequeue());
+        }
+
+        /// <summary>The recognition of mAlias.</summary>
+        private Recognition Current
+        {
+            get { return mRecognitions[mAlias]; }
         }
 
         /// <summary>The recognition result file beside the alias's audio file.</summary>
@@ -380,8 +392,8 @@ namespace Velneto.RISr2.r2SmControl
                 Document doc = ReportingSystem?.Document;
                 bool space = doc != null && doc.Selection.Start > 0 && !char.IsWhiteSpace(doc.GetText(doc.Selection.Story)[doc.Selection.Start - 1]);
                 string text = space ? " " + aText : aText;
-                mDictated.Add(Type(text) ?? new Dictated { Text = text });
-                mScratched.Clear();
+                Current.Dictated.Add(Type(text) ?? new Dictated { Text = text });
+                Current.Scratched.Clear();
                 return;
             }
             ShowCommandEvent?.Invoke(aText);
@@ -422,10 +434,11 @@ namespace Velneto.RISr2.r2SmControl
         /// <summary>Takes back the last dictation, from the report too while it is still where it was typed.</summary>
         public void ScratchThat()
         {
-            if (mDictated.Count == 0) return;
-            Dictated last = mDictated[mDictated.Count - 1];
-            mDictated.Remove(last);
-            mScratched.Add(last);
+            Recognition r = Current;
+            if (r.Dictated.Count == 0) return;
+            Dictated last = r.Dictated[r.Dictated.Count - 1];
+            r.Dictated.Remove(last);
+            r.Scratched.Add(last);
             Document doc = ReportingSystem?.Document;
             if (last.Start < 0 || doc == null || doc.ReadOnly) return;
             string text = doc.GetText(last.Story);
@@ -438,16 +451,17 @@ namespace Velneto.RISr2.r2SmControl
 
         public void UndoScratch()
         {
-            if (mScratched.Count == 0) return;
-            Dictated last = mScratched[mScratched.Count - 1];
-            mScratched.Remove(last);
+            Recognition r = Current;
+            if (r.Scratched.Count == 0) return;
+            Dictated last = r.Scratched[r.Scratched.Count - 1];
+            r.Scratched.Remove(last);
             Document doc = ReportingSystem?.Document;
             if (last.Start >= 0 && doc != null && last.Start <= doc.GetText(last.Story).Length)
             {
                 doc.Select(last.Story, last.Start, last.Start);
                 last = Type(last.Text) ?? last;
             }
-            mDictated.Add(last);
+            r.Dictated.Add(last);
         }
 
         public void MoveToField(bool aForward)
@@ -468,7 +482,7 @@ namespace Velneto.RISr2.r2SmControl
         /// <summary>The dictation from here on is an addendum; the result marks where it starts.</summary>
         public void MarkDocumentAsAddendum()
         {
-            mDictated.Add(new Dictated { Text = "[Addendum]" });
+            Current.Dictated.Add(new Dictated { Text = "[Addendum]" });
         }
 
         /// <summary>Ends the recognition on the report: stops recording and saves the report as typed.</summary>
@@ -482,16 +496,15 @@ namespace Velneto.RISr2.r2SmControl
         public void PostRecoveryLoading()
         {
             string srr = SrrFile(mAlias);
-            mDictated.Clear();
+            Current.Dictated.Clear();
             if (srr != null && File.Exists(srr))
-                mDictated.AddRange(File.ReadAllLines(srr).Select(l => new Dictated { Text = l }));
+                Current.Dictated.AddRange(File.ReadAllLines(srr).Select(l => new Dictated { Text = l }));
         }
 
         /// <summary>A finalized report has no recognition left to correct.</summary>
         public void PostFinalizationLoading()
         {
-            mDictated.Clear();
-            mScratched.Clear();
+            mRecognitions[mAlias] = new Recognition();
         }
 
         #endregion
