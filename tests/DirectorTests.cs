@@ -284,6 +284,8 @@ public class DirectorTests : IDisposable
         string file = TestHost.Config.ReportingAutoTextPath + "AT101.doc";
         Assert.Equal(new[] { "ShowPreviewEvent(normal chest)", "ShowCommandEvent(normal chest)", "InsertAutoTextEvent(" + file + ",False,true)", "ShowPreviewEvent(no change)" },
             mEvents.Raised);
+        // The spoken auto text is typed as dictation is, after a space.
+        Assert.Equal("normal chest Heart size is normal. The lungs are clear. no change", report.Document.GetText(Story.Main));
     }
 
     [Fact]

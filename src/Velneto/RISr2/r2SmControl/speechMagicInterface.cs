@@ -389,9 +389,7 @@ namespace Velneto.RISr2.r2SmControl
             if (!aCommand)
             {
                 ShowPreviewEvent?.Invoke(aText);
-                Document doc = ReportingSystem?.Document;
-                bool space = doc != null && doc.Selection.Start > 0 && !char.IsWhiteSpace(doc.GetText(doc.Selection.Story)[doc.Selection.Start - 1]);
-                string text = space ? " " + aText : aText;
+                string text = Spaced(aText);
                 Current.Dictated.Add(Type(text) ?? new Dictated { Text = text });
                 Current.Scratched.Clear();
                 return;
@@ -414,6 +412,14 @@ namespace Velneto.RISr2.r2SmControl
 
         #region The report
 
+        /// <summary>The text with a space before it where the cursor follows a word, as dictation is typed.</summary>
+        private string Spaced(string aText)
+        {
+            Document doc = ReportingSystem?.Document;
+            bool space = doc != null && doc.Selection.Start > 0 && !char.IsWhiteSpace(doc.GetText(doc.Selection.Story)[doc.Selection.Start - 1]);
+            return space ? " " + aText : aText;
+        }
+
         /// <summary>Types text over the selection of the report and puts the cursor after it; null without an open, writable report.</summary>
         private Dictated Type(string aText)
         {
@@ -428,7 +434,7 @@ namespace Velneto.RISr2.r2SmControl
 
         public bool InsertAutoTextFile(string aDocFile)
         {
-            return File.Exists(aDocFile) && Type(Document.Open(aDocFile).GetText(Story.Main)) != null;
+            return File.Exists(aDocFile) && Type(Spaced(Document.Open(aDocFile).GetText(Story.Main))) != null;
         }
 
         /// <summary>Takes back the last dictation, from the report too while it is still where it was typed.</summary>
