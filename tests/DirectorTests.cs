@@ -9,6 +9,7 @@ using Devices;
 using log4net.Appender;
 using log4net.Config;
 using log4net.Repository.Hierarchy;
+using r2Common.Fields;
 using Speech;
 using Velneto.RISr2.Datastore;
 using Velneto.RISr2.DataWindow.DataWindowBase;
@@ -283,6 +284,8 @@ public class DirectorTests : IDisposable
         string file = TestHost.Config.ReportingAutoTextPath + "AT101.doc";
         Assert.Equal(new[] { "ShowPreviewEvent(normal chest)", "ShowCommandEvent(normal chest)", "InsertAutoTextEvent(" + file + ",False,true)", "ShowPreviewEvent(no change)" },
             mEvents.Raised);
+        // The spoken auto text is typed as dictation is, after a space.
+        Assert.Equal("normal chest Heart size is normal. The lungs are clear. no change", report.Document.GetText(Story.Main));
     }
 
     [Fact]
@@ -290,13 +293,33 @@ public class DirectorTests : IDisposable
     {
         IReportingSystem report;
         RISContext context;
-        StartSpeech(out report, out context);
+        SoundRecorder recorder = StartSpeech(out report, out context);
         mEngine.Recognize("sign report");
         mEngine.Recognize("press enter");
         mDirector.ChangeRecognizer("Command");
         Assert.False(mEngine.Recognize("no acute findings"));
         Assert.Equal(new[] { "ShowCommandEvent(sign report)", "SignReportEvent", "ShowCommandEvent(press enter)", "SendKeysEvent({ENTER})", "RecognizerChangedEvent(Command)" },
             mEvents.Raised);
+
+        // The report saved with a voice enabled jump point (not inserted in this session) and opened
+        // again is reached by its phonetic right after SetActiveDocument.
+        Field size = new JumpPointField { Name = "Size", NamePhonetic = "measure", DisplayText = "..." };
+        report.InsertField(ref size);
+        ((JumpPointField)size).VoiceEnabled = true;
+        report.Save();
+        mDirector.Close(9001);
+        report.Open(report.FileName, null, report.DocumentMap.Serialize());
+        mDirector.RegisterNewReportingFile(report.FileName, "9001");
+        mDirector.SetActiveDocument("9001", recorder, report, context);
+        recorder.record();
+        mEngine.Recognize("go to measure");
+        Assert.Equal("...", report.Document.GetText(report.Document.Selection));
+        // One inserted as the field editor does is reached at once.
+        Field width = new JumpPointField { Name = "Width", NamePhonetic = "breadth", DisplayText = "...", VoiceEnabled = true };
+        report.InsertField(ref width);
+        report.Document.Select(Story.Main, 0, 0);
+        mEngine.Recognize("go to breadth");
+        Assert.Equal(width.Id, mDirector.GetCurrentSection());
     }
 
     [Fact]
@@ -320,7 +343,14 @@ public class DirectorTests : IDisposable
         RISContext context;
         SoundRecorder recorder = StartSpeech(out report, out context);
         mEngine.Recognize("no acute findings");
-        recorder.stop();
+        // Report 9002 opened (which stops this recording) and dictated, then this one again: each has its own recognition.
+        SoundRecorder other;
+        IReportingSystem otherReport;
+        TestHost.OpenSampleExam(Mode.PHILIPS_SPEECH, out other, out otherReport, d => d.ppsDetail.PPS[0].PPS_KEY = 9002);
+        other.record();
+        mEngine.Recognize("heart normal");
+        mDirector.SetActiveDocument("9001", recorder, report, context);
+        Assert.Equal(new[] { "heart normal" }, File.ReadAllLines(Path.ChangeExtension(other.filename, ".srr")));
         DataSetContainer dsc = context.DSC;
         dsc.dictationDetail = new DictationDetail();
         dsc.dictationDetail.DICTATION.AddDICTATIONRow(1);
@@ -328,7 +358,7 @@ public class DirectorTests : IDisposable
         Assert.Same(dsc, mDirector.GatherSpeechReportingFilesForSave(dsc, recorder.filename));
         Assert.Equal(1, dsc.dictationDetail.RECOGNITION_SM.Count);
         Assert.Equal(File.ReadAllBytes(srr), dsc.dictationDetail.RECOGNITION_SM[0].SRR_DATA);
-        Assert.Contains("no acute findings", File.ReadAllText(srr));
+        Assert.Equal(new[] { "no acute findings" }, File.ReadAllLines(srr));
         Assert.Equal(report.DocumentMap.Serialize(), dsc.reportDetail.REPORT[0].MAP);
 
         // Without the .srr the saved row is deleted; an unchanged report keeps its map.
