@@ -556,7 +556,10 @@ public class PanelFieldTests
             shown.Collapse();
             Assert.True(shown.IsExpanded);
 
-            s.Rs.DeleteField(size);
+            // "delete field" on Findings takes the jump point within it, from the map and the tree.
+            s.Rs.MoveToField(findings);
+            s.Director.DeleteField(null, EventArgs.Empty);
+            Assert.Equal(new[] { findings }, s.Director.GetJumpPoints());
             Assert.False(tree.Nodes[0].HasNodes);
             s.Rs.Document.Select(Story.Main, 0, 0);
             s.Helper.MoveToFirstUserInput(false);
@@ -592,7 +595,8 @@ public class PanelFieldTests
             Assert.Same(conclusion, selected);
             Assert.Same(conclusion, s.Rs.GetCurrentField());
 
-            s.Rs.Document.Bookmarks.RemoveAll(b => b.Name == "START" + technique.Id);
+            // The user deletes Technique's whole text.
+            s.Rs.Document.Replace(Story.Main, 0, s.Rs.Document["START" + technique.Id].End, "");
             Assert.Equal(1, PanelSession.Answer(() => PanelSession.Click(tree, 0)));
             Assert.Equal(new[] { "Conclusion" }, Texts(tree));
             Assert.DoesNotContain(technique, s.Rs.DocumentMap.Fields);

@@ -244,12 +244,15 @@ namespace WordProxyInf
       Bookmark b = Mark(aField);
       Bookmark r = Inner(aField);
       int start = b.Start;
-      int tail = b.End - r.End;
+      int end = r.Start + aText.Length + b.End - r.End;
+      List<Field> marked = DocumentMap.Fields.FindAll(f => Mark(f) != null);
       mDocument.Replace(r.Story, r.Start, r.End, aText);
-      // Set the range again, so that an empty field without delimiters takes the text too.
-      b.Start = start;
-      b.End = r.Start + aText.Length + tail;
+      // Set the range again: a field without delimiters loses its bookmark with its text, and an
+      // empty one would not take the text.
+      mDocument.AddBookmark(b.Name, b.Story, start, end);
       aField.ReportText = aText;
+      // The fields whose text went with the replaced text leave the map too.
+      marked.FindAll(f => Mark(f) == null).ForEach(DocumentMap.DeleteField);
     }
 
     #endregion

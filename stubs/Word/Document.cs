@@ -76,8 +76,9 @@ namespace WordHost
     }
 
     /// <summary>
-    /// Replaces [aStart, aEnd) of a story. Positions at or after aEnd shift, positions inside
-    /// collapse to aStart; so text inserted at a point joins the range that ends there.
+    /// Replaces [aStart, aEnd) of a story. A named range wholly inside a replaced non-empty range
+    /// goes with the text. Positions at or after aEnd shift, positions inside collapse to aStart;
+    /// so text inserted at a point joins the range that ends there.
     /// </summary>
     public void Replace(Story aStory, int aStart, int aEnd, string aText)
     {
@@ -85,6 +86,7 @@ namespace WordHost
         throw new InvalidOperationException("The document is protected.");
       mText[aStory].Remove(aStart, aEnd - aStart).Insert(aStart, aText);
       int delta = aText.Length - (aEnd - aStart);
+      Bookmarks.RemoveAll(b => b.Story == aStory && aStart <= b.Start && b.End <= aEnd && b.Start < aEnd && aStart < b.End);
       foreach (Bookmark b in Bookmarks.Concat(new[] { Selection }).Where(b => b.Story == aStory))
       {
         b.Start = b.Start >= aEnd ? b.Start + delta : Math.Min(b.Start, aStart);
