@@ -642,10 +642,17 @@ public class PanelFieldTests
             s.Rs.Document.Select(Story.Header, 0, 0);
             Assert.True(Refused(ed, "UserInputField", "Head"));
             Assert.False(Refused(ed, "DataField"));
+            // On either edge of Findings, outside its brackets, the cursor is not in it.
+            s.Rs.Document.Select(Story.Main, 10, 10);
+            Assert.False(Refused(ed, "UserInputField", "Impression"));
+            s.Rs.Document.Select(Story.Main, 0, 0);
+            Assert.False(Refused(ed, "UserInputField", "Technique"));
 
             List<Field> fields = s.Rs.DocumentMap.Fields;
-            Assert.Equal(new[] { "UserInputField Findings", "JumpPointField Size", "DataField ExamNumber" }, fields.Select(f => f.GetType().Name + " " + f.Name));
-            Assert.Equal(fields[0].Id, fields[1].ParentID);
+            Assert.Equal(new[] { "UserInputField Findings", "JumpPointField Size", "DataField ExamNumber", "UserInputField Impression", "UserInputField Technique" }, fields.Select(f => f.GetType().Name + " " + f.Name));
+            Assert.Equal(new[] { null, fields[0].Id, null, null, null }, fields.Select(f => f.ParentID));
+            Assert.Equal("[...][[...]...][...]", s.Rs.Document.GetText(Story.Main));
+            Assert.Equal("[[...]...]", s.Rs.Document.GetText(s.Rs.Document["START" + fields[0].Id]));
             DataField data = (DataField)fields[2];
             Assert.Equal(new object[] { "Exam", "ExamNumber", "{ExamNumber}", DocumentArea.Header }, new object[] { data.DataWindow, data.XPathExpression, data.DisplayText, data.DocumentArea });
         }

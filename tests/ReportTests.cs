@@ -260,7 +260,6 @@ public class ReportFieldNavigationTests : IDisposable
         File.WriteAllBytes(mRecorder.filename, new byte[44 + 8 * 2000]);
         mRecorder.open(mRecorder.filename, mRecorder.alias);
         mReport.Document.Replace(Story.Main, 0, 0, "History: \rFindings: \rConclusion: ");
-        // Inserted from the end, so that no field ends where the next one is typed.
         mConclusion = Insert(new JumpPointField { Name = "Conclusion", NamePhonetic = "impression", DisplayText = "..." }, "Conclusion: ");
         mFindings = Insert(new UserInputField { Name = "Findings", DisplayText = "..." }, "Findings: ");
         mAge = Insert(new DataField { Name = "Age", DisplayText = "42", DataWindow = "PATIENT", XPathExpression = "AGE" }, "History: ");

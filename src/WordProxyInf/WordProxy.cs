@@ -73,12 +73,15 @@ namespace WordProxyInf
       return delimited ? new Bookmark { Story = b.Story, Start = b.Start + aField.FieldBegin.Length, End = b.End - aField.FieldEnd.Length } : b;
     }
 
-    /// <summary>The fields around the selection, innermost first.</summary>
+    /// <summary>
+    /// The fields whose text (within the delimiters) holds the selection, so that text typed there
+    /// goes into them, innermost first. A cursor on a field's edge outside its delimiters is not in it.
+    /// </summary>
     private List<Field> Enclosing()
     {
       Bookmark sel = mDocument.Selection;
-      return DocumentMap.Fields.Select(f => new { f, b = Mark(f) })
-        .Where(x => x.b != null && x.b.Story == sel.Story && x.b.Start <= sel.Start && sel.End <= x.b.End)
+      return DocumentMap.Fields.Where(f => Mark(f) != null).Select(f => new { f, b = Mark(f), r = Inner(f) })
+        .Where(x => x.b.Story == sel.Story && x.r.Start <= sel.Start && sel.End <= x.r.End && x.b.Start < sel.End && sel.Start < x.b.End)
         .OrderBy(x => x.b.End - x.b.Start).Select(x => x.f).ToList();
     }
 

@@ -77,8 +77,9 @@ namespace WordHost
 
     /// <summary>
     /// Replaces [aStart, aEnd) of a story. A named range wholly inside a replaced non-empty range
-    /// goes with the text. Positions at or after aEnd shift, positions inside collapse to aStart;
-    /// so text inserted at a point joins the range that ends there.
+    /// goes with the text. Positions after aEnd shift, positions inside collapse to aStart. A range
+    /// ending at aEnd takes the new text of a replacement, but text inserted at a point goes
+    /// outside a range that starts or ends there (an empty range there moves after it).
     /// </summary>
     public void Replace(Story aStory, int aStart, int aEnd, string aText)
     {
@@ -89,8 +90,8 @@ namespace WordHost
       Bookmarks.RemoveAll(b => b.Story == aStory && aStart <= b.Start && b.End <= aEnd && b.Start < aEnd && aStart < b.End);
       foreach (Bookmark b in Bookmarks.Concat(new[] { Selection }).Where(b => b.Story == aStory))
       {
+        b.End = b.End > aEnd || b.End == aEnd && (aStart < aEnd || b.Start == b.End) ? b.End + delta : Math.Min(b.End, aStart);
         b.Start = b.Start >= aEnd ? b.Start + delta : Math.Min(b.Start, aStart);
-        b.End = b.End >= aEnd ? b.End + delta : Math.Min(b.End, aStart);
       }
       Saved = false;
     }
