@@ -629,7 +629,6 @@ public class PanelFieldTests
         using (Form form = new Form())
         {
             s.Open();
-            s.Rs.ValidNodes = new List<string> { "Exam.ExamNumber", "Report.Summary" };
             JumpPointControl ed = Editor(s, form);
             Assert.True(Refused(ed, "JumpPointField", "Size"));
             Assert.False(Refused(ed, "UserInputField", "Findings"));
@@ -641,6 +640,10 @@ public class PanelFieldTests
             Assert.True(Refused(ed, "DataField"));
             s.Rs.Document.Select(Story.Header, 0, 0);
             Assert.True(Refused(ed, "UserInputField", "Head"));
+            // The data sources are the controls of STND_REPORT_ITEMS.dwc.
+            PanelSession.Find<ComboBox>(ed, "cmbFieldType").SelectedItem = "DataField";
+            PanelSession.Find<ComboBox>(ed, "cmbContainer").SelectedItem = "Report";
+            PanelSession.Find<ComboBox>(ed, "cmbDataSource").SelectedItem = "Summary";
             Assert.False(Refused(ed, "DataField"));
             // On either edge of Findings, outside its brackets, the cursor is not in it.
             s.Rs.Document.Select(Story.Main, 10, 10);
@@ -649,12 +652,12 @@ public class PanelFieldTests
             Assert.False(Refused(ed, "UserInputField", "Technique"));
 
             List<Field> fields = s.Rs.DocumentMap.Fields;
-            Assert.Equal(new[] { "UserInputField Findings", "JumpPointField Size", "DataField ExamNumber", "UserInputField Impression", "UserInputField Technique" }, fields.Select(f => f.GetType().Name + " " + f.Name));
+            Assert.Equal(new[] { "UserInputField Findings", "JumpPointField Size", "DataField Summary", "UserInputField Impression", "UserInputField Technique" }, fields.Select(f => f.GetType().Name + " " + f.Name));
             Assert.Equal(new[] { null, fields[0].Id, null, null, null }, fields.Select(f => f.ParentID));
             Assert.Equal("[...][[...]...][...]", s.Rs.Document.GetText(Story.Main));
             Assert.Equal("[[...]...]", s.Rs.Document.GetText(s.Rs.Document["START" + fields[0].Id]));
             DataField data = (DataField)fields[2];
-            Assert.Equal(new object[] { "Exam", "ExamNumber", "{ExamNumber}", DocumentArea.Header }, new object[] { data.DataWindow, data.XPathExpression, data.DisplayText, data.DocumentArea });
+            Assert.Equal(new object[] { "Report", "Summary", "{Summary}", DocumentArea.Header }, new object[] { data.DataWindow, data.XPathExpression, data.DisplayText, data.DocumentArea });
         }
     }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using r2Common.Fields;
+using Velneto.RISr2.DataWindow;
 using WordHost;
 
 namespace WordProxyInf
@@ -42,7 +43,14 @@ namespace WordProxyInf
       set { if (mDocument != null) mDocument.Saved = value; }
     }
 
-    public List<string> ValidNodes { get; set; } = new List<string>();
+    private List<string> mValidNodes;
+
+    /// <summary>Unless set, the controls of STND_REPORT_ITEMS.dwc, as the field editor lists its containers.</summary>
+    public List<string> ValidNodes
+    {
+      get { return mValidNodes ?? (mValidNodes = DSOHelper.GetNodeNamesFromDwcXml("STND_REPORT_ITEMS.dwc")); }
+      set { mValidNodes = value; }
+    }
 
     public void Open(string aFileName, byte[] aDocument, string aMap)
     {

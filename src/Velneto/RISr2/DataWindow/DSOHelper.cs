@@ -20,8 +20,20 @@ namespace Velneto.RISr2.DataWindow
         /// <summary>The names of the data windows in the .dwc file.</summary>
         public static string[] GetDwNamesFromDwcXml(string aDwcFileName)
         {
+            return Select(aDwcFileName, "/DataWindowContainer/DataWindow").Select(dw => dw.GetAttribute("Name")).ToArray();
+        }
+
+        /// <summary>The "DataWindow.XPathExpression" names of the controls in the .dwc file.</summary>
+        public static List<string> GetNodeNamesFromDwcXml(string aDwcFileName)
+        {
+            return Select(aDwcFileName, "/DataWindowContainer/DataWindow/Control")
+                .Select(c => ((XmlElement)c.ParentNode).GetAttribute("Name") + "." + c.GetAttribute("XPathExpression")).ToList();
+        }
+
+        private static IEnumerable<XmlElement> Select(string aDwcFileName, string aXPath)
+        {
             XmlDocument definition = GetDwcXml(aDwcFileName) ?? throw new FileNotFoundException("Data window file missing", aDwcFileName);
-            return definition.SelectNodes("/DataWindowContainer/DataWindow").Cast<XmlElement>().Select(dw => dw.GetAttribute("Name")).ToArray();
+            return definition.SelectNodes(aXPath).Cast<XmlElement>();
         }
 
         /// <summary>The .dwc file's definition, read once per path; null when the file is missing.</summary>
