@@ -566,7 +566,10 @@ public class PanelFieldTests
             shown.Collapse();
             Assert.True(shown.IsExpanded);
 
-            s.Rs.DeleteField(size);
+            // "delete field" on Findings takes the jump point within it, from the map and the tree.
+            s.Rs.MoveToField(findings);
+            s.Director.DeleteField(null, EventArgs.Empty);
+            Assert.Equal(new[] { findings }, s.Director.GetJumpPoints());
             Assert.False(tree.Nodes[0].HasNodes);
             s.Rs.Document.Select(Story.Main, 0, 0);
             s.Helper.MoveToFirstUserInput(false);
@@ -602,7 +605,8 @@ public class PanelFieldTests
             Assert.Same(conclusion, selected);
             Assert.Same(conclusion, s.Rs.GetCurrentField());
 
-            s.Rs.Document.Bookmarks.RemoveAll(b => b.Name == "START" + technique.Id);
+            // The user deletes Technique's whole text.
+            s.Rs.Document.Replace(Story.Main, 0, s.Rs.Document["START" + technique.Id].End, "");
             Assert.Equal(1, PanelSession.Answer(() => PanelSession.Click(tree, 0)));
             Assert.Equal(new[] { "Conclusion" }, Texts(tree));
             Assert.DoesNotContain(technique, s.Rs.DocumentMap.Fields);
@@ -635,7 +639,6 @@ public class PanelFieldTests
         using (Form form = new Form())
         {
             s.Open();
-            s.Rs.ValidNodes = new List<string> { "Exam.ExamNumber", "Report.Summary" };
             JumpPointControl ed = Editor(s, form);
             Assert.True(Refused(ed, "JumpPointField", "Size"));
             Assert.False(Refused(ed, "UserInputField", "Findings"));
@@ -647,13 +650,24 @@ public class PanelFieldTests
             Assert.True(Refused(ed, "DataField"));
             s.Rs.Document.Select(Story.Header, 0, 0);
             Assert.True(Refused(ed, "UserInputField", "Head"));
+            // The data sources are the controls of STND_REPORT_ITEMS.dwc.
+            PanelSession.Find<ComboBox>(ed, "cmbFieldType").SelectedItem = "DataField";
+            PanelSession.Find<ComboBox>(ed, "cmbContainer").SelectedItem = "Report";
+            PanelSession.Find<ComboBox>(ed, "cmbDataSource").SelectedItem = "Summary";
             Assert.False(Refused(ed, "DataField"));
+            // On either edge of Findings, outside its brackets, the cursor is not in it.
+            s.Rs.Document.Select(Story.Main, 10, 10);
+            Assert.False(Refused(ed, "UserInputField", "Impression"));
+            s.Rs.Document.Select(Story.Main, 0, 0);
+            Assert.False(Refused(ed, "UserInputField", "Technique"));
 
             List<Field> fields = s.Rs.DocumentMap.Fields;
-            Assert.Equal(new[] { "UserInputField Findings", "JumpPointField Size", "DataField ExamNumber" }, fields.Select(f => f.GetType().Name + " " + f.Name));
-            Assert.Equal(fields[0].Id, fields[1].ParentID);
+            Assert.Equal(new[] { "UserInputField Findings", "JumpPointField Size", "DataField Summary", "UserInputField Impression", "UserInputField Technique" }, fields.Select(f => f.GetType().Name + " " + f.Name));
+            Assert.Equal(new[] { null, fields[0].Id, null, null, null }, fields.Select(f => f.ParentID));
+            Assert.Equal("[...][[...]...][...]", s.Rs.Document.GetText(Story.Main));
+            Assert.Equal("[[...]...]", s.Rs.Document.GetText(s.Rs.Document["START" + fields[0].Id]));
             DataField data = (DataField)fields[2];
-            Assert.Equal(new object[] { "Exam", "ExamNumber", "{ExamNumber}", DocumentArea.Header }, new object[] { data.DataWindow, data.XPathExpression, data.DisplayText, data.DocumentArea });
+            Assert.Equal(new object[] { "Report", "Summary", "{Summary}", DocumentArea.Header }, new object[] { data.DataWindow, data.XPathExpression, data.DisplayText, data.DocumentArea });
         }
     }
 

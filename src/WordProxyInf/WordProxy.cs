@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using r2Common.Fields;
+using Velneto.RISr2.DataWindow;
 using WordHost;
 
 namespace WordProxyInf
@@ -48,7 +49,14 @@ namespace WordProxyInf
       set { if (mDocument != null) mDocument.Saved = value; }
     }
 
-    public List<string> ValidNodes { get; set; } = new List<string>();
+    private List<string> mValidNodes;
+
+    /// <summary>Unless set, the controls of STND_REPORT_ITEMS.dwc, as the field editor lists its containers.</summary>
+    public List<string> ValidNodes
+    {
+      get { return mValidNodes ?? (mValidNodes = DSOHelper.GetNodeNamesFromDwcXml("STND_REPORT_ITEMS.dwc")); }
+      set { mValidNodes = value; }
+    }
 
     public void Open(string aFileName, byte[] aDocument, string aMap)
     {
@@ -79,12 +87,15 @@ namespace WordProxyInf
       return delimited ? new Bookmark { Story = b.Story, Start = b.Start + aField.FieldBegin.Length, End = b.End - aField.FieldEnd.Length } : b;
     }
 
-    /// <summary>The fields around the selection, innermost first.</summary>
+    /// <summary>
+    /// The fields whose text (within the delimiters) holds the selection, so that text typed there
+    /// goes into them, innermost first. A cursor on a field's edge outside its delimiters is not in it.
+    /// </summary>
     private List<Field> Enclosing()
     {
       Bookmark sel = mDocument.Selection;
-      return DocumentMap.Fields.Select(f => new { f, b = Mark(f) })
-        .Where(x => x.b != null && x.b.Story == sel.Story && x.b.Start <= sel.Start && sel.End <= x.b.End)
+      return DocumentMap.Fields.Where(f => Mark(f) != null).Select(f => new { f, b = Mark(f), r = Inner(f) })
+        .Where(x => x.b.Story == sel.Story && x.r.Start <= sel.Start && sel.End <= x.r.End && x.b.Start < sel.End && sel.Start < x.b.End)
         .OrderBy(x => x.b.End - x.b.Start).Select(x => x.f).ToList();
     }
 
@@ -253,12 +264,15 @@ namespace WordProxyInf
       Bookmark b = Mark(aField);
       Bookmark r = Inner(aField);
       int start = b.Start;
-      int tail = b.End - r.End;
+      int end = r.Start + aText.Length + b.End - r.End;
+      List<Field> marked = DocumentMap.Fields.FindAll(f => Mark(f) != null);
       mDocument.Replace(r.Story, r.Start, r.End, aText);
-      // Set the range again, so that an empty field without delimiters takes the text too.
-      b.Start = start;
-      b.End = r.Start + aText.Length + tail;
+      // Set the range again: a field without delimiters loses its bookmark with its text, and an
+      // empty one would not take the text.
+      mDocument.AddBookmark(b.Name, b.Story, start, end);
       aField.ReportText = aText;
+      // The fields whose text went with the replaced text leave the map too.
+      marked.FindAll(f => Mark(f) == null).ForEach(DocumentMap.DeleteField);
     }
 
     #endregion
