@@ -430,6 +430,8 @@ public class PanelListTests
             Func<TreeNode, IEnumerable<string>> flat = null;
             flat = n => new[] { n.Text }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(c => flat(c).Select(t => "  " + t)));
             found = results.Nodes.Cast<TreeNode>().SelectMany(flat).ToArray();
+            if (found.Length == 0)
+                return true;
             Assert.True(results.Nodes[0].Bounds.Top >= 0, "the result tree is laid out");
             PanelSession.Menu(results, "insertToolStripMenuItem");
             return true;
@@ -447,6 +449,8 @@ public class PanelListTests
             s.Tab("tabPageAutoText");
             Assert.Equal(new[] { "Normal chest (added by me)", "All Personal", "  CT Chest", "    Normal chest", "    Chest comparison",
                 "Chest comparison", "All Organizational", "  CT Chest" }, Search(s.Helper.AutoText, "CHEST"));
+            // The "(added by me)" / "(added by a user)" of the texts is not part of the names.
+            Assert.Empty(Search(s.Helper.AutoText, "added"));
             Assert.Equal(new[] { "Normal CT chest (added by me)", "All Personal", "  CT Chest", "    Normal CT chest" }, Search(s.Helper.StandardReport, " ct "));
             Assert.Equal(new[] { "InsertAutoTextEvent(" + ReportingSettings.ReportingAutoTextPath + "AT101.doc,False,true)", "InsertNormalEvent(201)", "InsertNormalCompletedEvent" }, s.Events.Raised);
         }

@@ -107,8 +107,9 @@ namespace Velneto.RISr2.r2Common.Utils
         }
 
         /// <summary>
-        /// The entries whose text contains aText (ignoring case), each preceded by those of its
-        /// parents not listed yet, so a parent always comes before its children.
+        /// The entries whose name (their description, without the "(added by ...)" of their text)
+        /// contains aText (ignoring case), each preceded by those of its parents not listed yet, so a
+        /// parent always comes before its children.
         /// </summary>
         public List<TreeNode> Search(string aText)
         {
@@ -121,7 +122,8 @@ namespace Velneto.RISr2.r2Common.Utils
         {
             foreach (TreeNode node in aNodes)
             {
-                if (!mNodeTypeLabel.Equals(node.Tag) && node.Text.IndexOf(aText, StringComparison.CurrentCultureIgnoreCase) >= 0)
+                if (!mNodeTypeLabel.Equals(node.Tag) && (mDSAutoTextAll ?? mDSStandardReportAll).AUTO_TEXT
+                    .FindByAUTO_TEXT_KEY(decimal.Parse(node.Name)).NAME.IndexOf(aText, StringComparison.CurrentCultureIgnoreCase) >= 0)
                 {
                     List<TreeNode> parents = new List<TreeNode>();
                     for (TreeNode parent = node.Parent; parent != null && !aResult.Contains(parent); parent = parent.Parent)
