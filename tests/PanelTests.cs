@@ -376,6 +376,7 @@ public class PanelListTests
     {
         using (PanelSession s = new PanelSession())
         {
+            s.Watch("InsertAutoTextEvent");
             s.Open();
             s.Tab("tabPageAutoText");
             TreeView tv = s.Helper.AutoText.TreeView;
@@ -393,6 +394,21 @@ public class PanelListTests
             AutoText.AUTO_TEXTRow row = stored.AUTO_TEXT.Cast<AutoText.AUTO_TEXTRow>().Single(r => r.NAME == "Lungs clear");
             Assert.Equal(new object[] { 303m, 1001m, 1m, "The lungs are clear." }, new object[] { row.AUTO_TEXT_KEY, row.OWNER_PERSON_KEY, row.AUTO_TEXT_TYPE_KEY, row.TEXT });
             Assert.Equal(1001m, row.GetAUTO_TEXT_X_PERSONRows().Single().RADIOLOGIST_PERSON_KEY);
+
+            // The new entry, and 101 after Edit changes its text, insert the text the dialog saved.
+            tv.SelectedNode = tv.Nodes["101"];
+            PanelSession.Modal(() => PanelSession.Menu(tv, "editToolStripMenuItem"), f =>
+            {
+                f.Controls.OfType<TextBox>().ToArray()[2].Text = "Heart size is normal.";
+                f.AcceptButton.PerformClick();
+                return true;
+            });
+            s.Helper.AutoText.Insert("303", true, false);
+            s.Helper.AutoText.Insert("101", true, false);
+            string file = ReportingSettings.ReportingAutoTextPath + "AT";
+            Assert.Equal(new[] { "InsertAutoTextEvent(" + file + "303.doc,False,true)", "InsertAutoTextEvent(" + file + "101.doc,False,true)" }, s.Events.Raised);
+            Assert.Equal("The lungs are clear.", WordHost.Document.Open(file + "303.doc").GetText(Story.Main));
+            Assert.Equal("Heart size is normal.", WordHost.Document.Open(file + "101.doc").GetText(Story.Main));
         }
     }
 

@@ -230,7 +230,10 @@ public class ReportDataStoreTests
         RISServer.AutoTextContent[] content = RISDataStore.getInstance().getAutoTextByAutoTextKeys(new decimal[] { 101, 102 });
         Assert.Equal(File.ReadAllBytes(folder + "AT101.doc"), content[0].Doc);
         Assert.Equal(File.ReadAllText(folder + "AT101.xml"), content[0].Map);
-        Assert.Null(content[1].Doc);
+        // 102 has no stored document: its content is made from its text.
+        string file = Path.GetTempFileName();
+        File.WriteAllBytes(file, content[1].Doc);
+        Assert.Equal("No change since the previous study.", WordHost.Document.Open(file).GetText(Story.Main));
     }
 }
 

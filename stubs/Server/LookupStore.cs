@@ -1,6 +1,6 @@
 // Stand-in for the RIS application server (not available here): a small working store that keeps each
 // lookup DataSet as a DataSet XML file <folder>/<DataSetName>.xml and serves the auto texts' content
-// from <folder>/AutoTexts/AT<key>.doc (document bytes) and AT<key>.xml (document map).
+// from <folder>/AutoTexts/AT<key>.doc (document bytes) and AT<key>.xml (document map), where it also stores them.
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -57,18 +57,30 @@ namespace RISServer
             }
         }
 
+        private string FileOf(decimal aAutoTextKey)
+        {
+            return Path.Combine(Folder, "AutoTexts", "AT" + aAutoTextKey);
+        }
+
         /// <summary>The stored content of each auto text key, in the order of the keys.</summary>
         public AutoTextContent[] GetAutoTexts(decimal[] aKeys)
         {
             return aKeys.Select(key =>
             {
-                string file = Path.Combine(Folder, "AutoTexts", "AT" + key);
+                string file = FileOf(key);
                 return new AutoTextContent
                 {
                     Doc = File.Exists(file + ".doc") ? File.ReadAllBytes(file + ".doc") : null,
                     Map = File.Exists(file + ".xml") ? File.ReadAllText(file + ".xml") : null
                 };
             }).ToArray();
+        }
+
+        /// <summary>Stores the content of an auto text key, in place of any it had.</summary>
+        public void SaveAutoText(decimal aKey, AutoTextContent aContent)
+        {
+            File.WriteAllBytes(FileOf(aKey) + ".doc", aContent.Doc);
+            File.WriteAllText(FileOf(aKey) + ".xml", aContent.Map);
         }
     }
 }

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
+using r2Common.Fields;
 using RISServer;
 using Velneto.RISr2.Configuration;
+using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.r2Common.Utils;
 
 namespace Velneto.RISr2.Datastore
@@ -109,11 +112,39 @@ namespace Velneto.RISr2.Datastore
                 LookupTableChanged(new List<string> { name });
         }
 
-        /// <summary>Per key, the auto text's stored content: Doc (document bytes or null) and Map (document map XML).</summary>
+        /// <summary>
+        /// Per key, the auto text's stored content: Doc (document bytes) and Map (document map XML). An
+        /// auto text with no stored document gets one made from its TEXT.
+        /// </summary>
         public AutoTextContent[] getAutoTextByAutoTextKeys(decimal[] aKeys)
         {
             lock (mLookups)
-                return Store.GetAutoTexts(aKeys);
+            {
+                AutoTextContent[] content = Store.GetAutoTexts(aKeys);
+                AutoText lookup = (AutoText)getLookupTable("AUTOTEXT");
+                for (int i = 0; i < aKeys.Length; i++)
+                    if (content[i].Doc == null)
+                        content[i] = ContentOf(Convert.ToString(lookup.AUTO_TEXT.FindByAUTO_TEXT_KEY(aKeys[i])["TEXT"]));
+                return content;
+            }
+        }
+
+        /// <summary>Stores a document of aText (with no fields) as the auto text's content, in place of any it had.</summary>
+        public void updateAutoText(decimal aKey, string aText)
+        {
+            lock (mLookups)
+                Store.SaveAutoText(aKey, ContentOf(aText));
+        }
+
+        private static AutoTextContent ContentOf(string aText)
+        {
+            string file = Path.GetTempFileName();
+            WordHost.Document doc = new WordHost.Document();
+            doc.Replace(WordHost.Story.Main, 0, 0, aText);
+            doc.SaveAs(file);
+            AutoTextContent content = new AutoTextContent { Doc = File.ReadAllBytes(file), Map = new DocumentMap().Serialize() };
+            File.Delete(file);
+            return content;
         }
     }
 }

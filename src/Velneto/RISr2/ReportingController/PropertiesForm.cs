@@ -13,8 +13,9 @@ namespace Velneto.RISr2.ReportingController
 {
     /// <summary>
     /// Shows an auto text or standard answer (name, phonetic, text): read-only in preview, where OK
-    /// means insert; otherwise OK saves the edits to the store. A new (detached) row gets a key, the
-    /// current user as owner and link, and the auto text or standard answer type.
+    /// means insert; otherwise OK saves the edits to the store, the text also as the entry's content
+    /// (the document that Insert inserts). A new (detached) row gets a key, the current user as owner
+    /// and link, and the auto text or standard answer type.
     /// </summary>
     public class PropertiesForm : Form
     {
@@ -69,6 +70,7 @@ namespace Velneto.RISr2.ReportingController
             mRow.PHONETIC = txtPhonetic.Text;
             mRow.TEXT = txtText.Text;
             RISDataStore.getInstance().updateLookupTable(ds);
+            RISDataStore.getInstance().updateAutoText(mRow.AUTO_TEXT_KEY, mRow.TEXT);
         }
 
         private TextBox AddField(string aLabel, int aTop, int aHeight)
