@@ -382,6 +382,7 @@ public class PanelListTests
     {
         using (PanelSession s = new PanelSession())
         {
+            s.Watch("InsertAutoTextEvent");
             s.Open();
             s.Tab("tabPageAutoText");
             TreeView tv = s.Helper.AutoText.TreeView;
@@ -402,6 +403,21 @@ public class PanelListTests
             // Saved without a phonetic: no empty voice command.
             Assert.True(row.IsPHONETICNull());
             Assert.DoesNotContain("", Speech.SpeechEngine.Instance.Grammar);
+
+            // The new entry, and 101 after Edit changes its text, insert the text the dialog saved.
+            tv.SelectedNode = tv.Nodes["101"];
+            PanelSession.Modal(() => PanelSession.Menu(tv, "editToolStripMenuItem"), f =>
+            {
+                f.Controls.OfType<TextBox>().ToArray()[2].Text = "Heart size is normal.";
+                f.AcceptButton.PerformClick();
+                return true;
+            });
+            s.Helper.AutoText.Insert("303", true, false);
+            s.Helper.AutoText.Insert("101", true, false);
+            string file = ReportingSettings.ReportingAutoTextPath + "AT";
+            Assert.Equal(new[] { "InsertAutoTextEvent(" + file + "303.doc,False,true)", "InsertAutoTextEvent(" + file + "101.doc,False,true)" }, s.Events.Raised);
+            Assert.Equal("The lungs are clear.", WordHost.Document.Open(file + "303.doc").GetText(Story.Main));
+            Assert.Equal("Heart size is normal.", WordHost.Document.Open(file + "101.doc").GetText(Story.Main));
         }
     }
 
@@ -439,6 +455,8 @@ public class PanelListTests
             Func<TreeNode, IEnumerable<string>> flat = null;
             flat = n => new[] { n.Text }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(c => flat(c).Select(t => "  " + t)));
             found = results.Nodes.Cast<TreeNode>().SelectMany(flat).ToArray();
+            if (found.Length == 0)
+                return true;
             Assert.True(results.Nodes[0].Bounds.Top >= 0, "the result tree is laid out");
             PanelSession.Menu(results, "insertToolStripMenuItem");
             return true;
@@ -456,6 +474,8 @@ public class PanelListTests
             s.Tab("tabPageAutoText");
             Assert.Equal(new[] { "Normal chest (added by me)", "All Personal", "  CT Chest", "    Normal chest", "    Chest comparison",
                 "Chest comparison", "All Organizational", "  CT Chest" }, Search(s.Helper.AutoText, "CHEST"));
+            // The "(added by me)" / "(added by a user)" of the texts is not part of the names.
+            Assert.Empty(Search(s.Helper.AutoText, "added"));
             Assert.Equal(new[] { "Normal CT chest (added by me)", "All Personal", "  CT Chest", "    Normal CT chest" }, Search(s.Helper.StandardReport, " ct "));
             Assert.Equal(new[] { "InsertAutoTextEvent(" + ReportingSettings.ReportingAutoTextPath + "AT101.doc,False,true)", "InsertNormalEvent(201)", "InsertNormalCompletedEvent" }, s.Events.Raised);
         }
