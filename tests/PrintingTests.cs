@@ -56,7 +56,15 @@ public class PrintingTests
         DWContainer ward = (DWContainer)CachableDWContainer.GetInstance("DataWindow.dll", "DataWindow.dwc.Ward").Controls[0];
         ((System.Windows.Forms.Control)ward.GetValues(new[] { "Report.Summary" })["Report.Summary"]).Text = "Lungs clear";
 
-        AsposeHelper helper = Open(MakeReport("1", "PRELIMINARY", "2", "[...]", "3", "[...]", "4", "[...]", "5", "", "6", "[no effusion]", "11", "FINAL", "12", "[Edited]"),
+        // The Word stand-in puts a data field into the page header and one into the footer.
+        string report = MakeReport("1", "PRELIMINARY", "2", "[...]", "3", "[...]", "4", "[...]", "5", "", "6", "[no effusion]", "11", "FINAL", "12", "[Edited]");
+        WordHost.Document word = WordHost.Document.Open(report);
+        word.Replace(WordHost.Story.Header, 0, 0, "[13] [...]");
+        word.AddBookmark("START13", WordHost.Story.Header, 5, 10);
+        word.Replace(WordHost.Story.Footer, 0, 0, "[14] [...]");
+        word.AddBookmark("START14", WordHost.Story.Footer, 5, 10);
+        word.SaveAs(report);
+        AsposeHelper helper = Open(report,
             new InternalField { Id = "1", Name = "Report-Status" },
             new DataField { Id = "2", Name = "Summary", DataWindow = "Report", XPathExpression = "Summary", DisplayText = "..." },
             new DataField { Id = "3", Name = "ExamNumber", DataWindow = "Exam", XPathExpression = "ExamNumber", DisplayText = "..." },
@@ -64,7 +72,9 @@ public class PrintingTests
             new InternalField { Id = "5", Name = "Carbon-Copy" },
             new UserInputField { Id = "6", Name = "Findings", DisplayText = "..." },
             new InternalField { Id = "11", Name = "Report-Status", Approved = true },
-            new DataField { Id = "12", Name = "Summary", DataWindow = "Report", XPathExpression = "Summary", AllowUserManualUpdate = true, ReportText = "Edited" });
+            new DataField { Id = "12", Name = "Summary", DataWindow = "Report", XPathExpression = "Summary", AllowUserManualUpdate = true, ReportText = "Edited" },
+            new DataField { Id = "13", Name = "ExamNumber", DataWindow = "Exam", XPathExpression = "ExamNumber", DisplayText = "...", DocumentArea = DocumentArea.Header },
+            new DataField { Id = "14", Name = "Summary", DataWindow = "Report", XPathExpression = "Summary", DisplayText = "...", DocumentArea = DocumentArea.Footer });
         helper.PopulateDocument(ward, dsc);
 
         Assert.Equal("", Text(helper, "1").Trim());
@@ -76,14 +86,22 @@ public class PrintingTests
         Assert.Equal("FINAL", Text(helper, "11"));
         Assert.Equal("Edited", Text(helper, "12"));
         Assert.Equal(Aspose.Words.ProtectionType.ReadOnly, helper.Document.ProtectionType);
+        string doc = Path.Combine(TestHost.Folder, "report.doc");
+        helper.SaveAsDoc(doc);
+        WordHost.Document saved = WordHost.Document.Open(doc);
+        Assert.Equal("[13] 9001", saved.GetText(WordHost.Story.Header));
+        Assert.Equal("[14] Lungs clear", saved.GetText(WordHost.Story.Footer));
+        helper.Print("Ward 3", 1);
+        Assert.Matches(@"^\[13\] 9001\r\[1\] .*\[14\] Lungs clear\r$", Devices.Printer.Jobs.Last().Text);
 
         string pdf = Path.Combine(TestHost.Folder, "report.pdf");
         helper.SaveAsPDF(pdf);
         string content = Encoding.GetEncoding(1252).GetString(File.ReadAllBytes(pdf));
         Assert.StartsWith("%PDF", content);
-        foreach (string s in new[] { "[2] Lungs clear", "[3] 9001", "not found in STND_REPORT_ITEMS.dwc", "Dr. Anna Berg", "[6] no effusion" })
+        foreach (string s in new[] { "[13] 9001", "[2] Lungs clear", "[3] 9001", "[14] Lungs clear", "not found in STND_REPORT_ITEMS.dwc", "Dr. Anna Berg", "[6] no effusion" })
             Assert.Contains(s, content);
         Assert.DoesNotContain("PRELIMINARY", content);
+        Assert.True(content.IndexOf("[13] 9001") < content.IndexOf("[2] Lungs clear") && content.IndexOf("[12] Edited") < content.IndexOf("[14] Lungs clear"));
     }
 
     [Fact]

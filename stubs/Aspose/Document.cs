@@ -2,6 +2,7 @@
 // A document is a docx package (the ".doc" files hold docx bytes) edited in memory with DocumentFormat.OpenXml;
 // PDF output goes through PDFsharp and printing to the stand-in printer device.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -23,7 +24,7 @@ namespace Aspose.Words
         NoProtection, ReadOnly
     }
 
-    /// <summary>A report document; as a node it stands for the document's body.</summary>
+    /// <summary>A report document; as a node it stands for the document's body, its range also covers the headers and footers.</summary>
     public class Document : CompositeNode
     {
         private const int SpinCount = 1000;
@@ -41,6 +42,18 @@ namespace Aspose.Words
         internal MainDocumentPart MainPart
         {
             get { return Package.MainDocumentPart; }
+        }
+
+        /// <summary>Each header, the body, then each footer.</summary>
+        internal override IEnumerable<OpenXmlElement> Stories
+        {
+            get { return MainPart.HeaderParts.Select(p => (OpenXmlElement)p.Header).Concat(base.Stories).Concat(MainPart.FooterParts.Select(p => p.Footer)); }
+        }
+
+        /// <summary>The part (main document, header or footer) that holds the element.</summary>
+        internal OpenXmlPart PartOf(OpenXmlElement e)
+        {
+            return new OpenXmlPart[] { MainPart }.Concat(MainPart.HeaderParts).Concat(MainPart.FooterParts).First(p => e.Ancestors().Contains(p.RootElement));
         }
 
         public Color PageColor
@@ -107,11 +120,11 @@ namespace Aspose.Words
             Devices.Printer.Print(printerName, GetText());
         }
 
-        /// <summary>The body's text: paragraphs end with '\r', line breaks are '\v'.</summary>
+        /// <summary>The text of the headers, the body and the footers: paragraphs end with '\r', line breaks are '\v'.</summary>
         public string GetText()
         {
             StringBuilder text = new StringBuilder();
-            foreach (W.Paragraph paragraph in Element.Descendants<W.Paragraph>())
+            foreach (W.Paragraph paragraph in Stories.SelectMany(s => s.Descendants<W.Paragraph>()))
             {
                 foreach (OpenXmlElement e in paragraph.Descendants())
                     text.Append(TextOf(e));

@@ -31,7 +31,8 @@ namespace Aspose.Words
         /// <summary>Inserts the picture (any format System.Drawing reads, stored as PNG) at its own size.</summary>
         public void InsertImage(byte[] image)
         {
-            ImagePart part = mDocument.MainPart.AddImagePart(ImagePartType.Png);
+            OpenXmlPart owner = mDocument.PartOf(mCursor);
+            ImagePart part = owner.AddNewPart<ImagePart>("image/png", null);
             long cx, cy;
             using (Image picture = Image.FromStream(new MemoryStream(image)))
             using (MemoryStream png = new MemoryStream())
@@ -47,7 +48,7 @@ namespace Aspose.Words
                 + "<wp:inline><wp:extent cx='{0}' cy='{1}'/><wp:docPr id='{2}' name='Picture {2}'/><a:graphic><a:graphicData uri='http://schemas.openxmlformats.org/drawingml/2006/picture'>"
                 + "<pic:pic><pic:nvPicPr><pic:cNvPr id='0' name='image.png'/><pic:cNvPicPr/></pic:nvPicPr><pic:blipFill><a:blip r:embed='{3}'/><a:stretch><a:fillRect/></a:stretch></pic:blipFill>"
                 + "<pic:spPr><a:xfrm><a:off x='0' y='0'/><a:ext cx='{0}' cy='{1}'/></a:xfrm><a:prstGeom prst='rect'/></pic:spPr></pic:pic></a:graphicData></a:graphic></wp:inline></w:drawing>";
-            OpenXmlElement run = new W.Run(new W.Drawing(string.Format(xml, cx, cy, id, mDocument.MainPart.GetIdOfPart(part))));
+            OpenXmlElement run = new W.Run(new W.Drawing(string.Format(xml, cx, cy, id, owner.GetIdOfPart(part))));
             if (mCursor.Parent is W.Body)
                 run = new W.Paragraph(run);
             mCursor.InsertAfterSelf(run);
@@ -59,6 +60,7 @@ namespace Aspose.Words
         public void InsertDocument(Document source)
         {
             OpenXmlElement after = mCursor.Ancestors<W.Paragraph>().FirstOrDefault() ?? mCursor;
+            OpenXmlPart owner = mDocument.PartOf(mCursor);
             // The copied bookmarks get ids after the document's own, so that every start still finds its end.
             int firstId = mDocument.Element.Descendants<W.BookmarkStart>().Select(b => int.Parse(b.Id.Value)).DefaultIfEmpty().Max() + 1;
             foreach (OpenXmlElement block in source.Element.ChildElements.Where(e => !(e is W.SectionProperties)))
@@ -74,10 +76,10 @@ namespace Aspose.Words
                 foreach (DocumentFormat.OpenXml.Drawing.Blip blip in copy.Descendants<DocumentFormat.OpenXml.Drawing.Blip>())
                 {
                     OpenXmlPart picture = source.MainPart.GetPartById(blip.Embed.Value);
-                    ImagePart part = mDocument.MainPart.AddImagePart(picture.ContentType);
+                    ImagePart part = owner.AddNewPart<ImagePart>(picture.ContentType, null);
                     using (Stream data = picture.GetStream())
                         part.FeedData(data);
-                    blip.Embed = mDocument.MainPart.GetIdOfPart(part);
+                    blip.Embed = owner.GetIdOfPart(part);
                 }
                 after.InsertAfterSelf(copy);
                 after = copy;

@@ -1,5 +1,6 @@
 // Stand-in for Aspose.Words (paid, not used here): the document's nodes, ranges and bookmarks, over the
-// DocumentFormat.OpenXml elements of the body. A run is a leaf node; paragraphs, tables and the like are composite.
+// DocumentFormat.OpenXml elements of the headers, the body and the footers. A run is a leaf node; paragraphs,
+// tables and the like are composite.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -37,7 +38,13 @@ namespace Aspose.Words
 
         public Range Range
         {
-            get { return new Range(Element); }
+            get { return new Range(Stories); }
+        }
+
+        /// <summary>The elements whose content the node's range covers.</summary>
+        internal virtual IEnumerable<OpenXmlElement> Stories
+        {
+            get { return new[] { Element }; }
         }
 
         public Node NextSibling
@@ -83,23 +90,23 @@ namespace Aspose.Words
 
     public class Range
     {
-        private readonly OpenXmlElement mRoot;
+        private readonly IEnumerable<OpenXmlElement> mRoots;
 
-        internal Range(OpenXmlElement root)
+        internal Range(IEnumerable<OpenXmlElement> roots)
         {
-            mRoot = root;
+            mRoots = roots;
         }
 
         public BookmarkCollection Bookmarks
         {
-            get { return new BookmarkCollection(mRoot); }
+            get { return new BookmarkCollection(mRoots); }
         }
 
         /// <summary>Replaces the matches in each piece of text of the range; returns how many were replaced.</summary>
         public int Replace(Regex pattern, string replacement)
         {
             int count = 0;
-            foreach (W.Text text in mRoot.Descendants<W.Text>())
+            foreach (W.Text text in mRoots.SelectMany(r => r.Descendants<W.Text>()))
             {
                 count += pattern.Matches(text.Text).Count;
                 text.Text = pattern.Replace(text.Text, replacement);
@@ -110,11 +117,11 @@ namespace Aspose.Words
 
     public class BookmarkCollection
     {
-        private readonly OpenXmlElement mRoot;
+        private readonly IEnumerable<OpenXmlElement> mRoots;
 
-        internal BookmarkCollection(OpenXmlElement root)
+        internal BookmarkCollection(IEnumerable<OpenXmlElement> roots)
         {
-            mRoot = root;
+            mRoots = roots;
         }
 
         /// <summary>The bookmark of that name, or null.</summary>
@@ -122,8 +129,8 @@ namespace Aspose.Words
         {
             get
             {
-                W.BookmarkStart start = mRoot.Descendants<W.BookmarkStart>().FirstOrDefault(b => b.Name?.Value == name);
-                return start == null ? null : new Bookmark(start, mRoot);
+                W.BookmarkStart start = mRoots.SelectMany(r => r.Descendants<W.BookmarkStart>()).FirstOrDefault(b => b.Name?.Value == name);
+                return start == null ? null : new Bookmark(start, mRoots.First(r => start.Ancestors().Contains(r)));
             }
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for Aspose.Words (paid, not used here): its PDF output, drawn with PDFsharp. Each paragraph's
-// text is wrapped onto A4 pages and pictures are drawn in place. The text is kept readable in the file
-// (WinAnsi encoding, uncompressed content streams).
+// text (the headers' first, the footers' last) is wrapped onto A4 pages and pictures are drawn in place.
+// The text is kept readable in the file (WinAnsi encoding, uncompressed content streams).
 using System;
 using System.IO;
 using System.Linq;
@@ -37,7 +37,7 @@ namespace Aspose.Words
             mPdf.Options.CompressContentStreams = false;
             mFont = new XFont("Sans", 10, XFontStyleEx.Regular, new XPdfFontOptions(PdfFontEncoding.WinAnsi));
             NewPage();
-            foreach (W.Paragraph paragraph in document.Element.Descendants<W.Paragraph>())
+            foreach (W.Paragraph paragraph in document.Stories.SelectMany(s => s.Descendants<W.Paragraph>()))
             {
                 StringBuilder line = new StringBuilder();
                 foreach (OpenXmlElement e in paragraph.Descendants())
@@ -51,7 +51,7 @@ namespace Aspose.Words
                     else
                         line.Append(text);
                     if (e is DocumentFormat.OpenXml.Drawing.Blip)
-                        DrawImage(document.MainPart.GetPartById(((DocumentFormat.OpenXml.Drawing.Blip)e).Embed.Value));
+                        DrawImage(document.PartOf(e).GetPartById(((DocumentFormat.OpenXml.Drawing.Blip)e).Embed.Value));
                 }
                 DrawText(line.ToString());
             }
