@@ -139,6 +139,7 @@ public class DirectorTests : IDisposable
         Assert.False(init());
         Assert.True(Logged("100445"));
         Assert.Null(mDirector.PhoneticTranscribe("chest"));
+        mDirector.ReportingSystem = null;
         mDirector.SyncNewUser = true;
         mEngine.ServerOnline = false;
         Assert.False(init());

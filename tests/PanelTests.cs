@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
 using r2Common.Fields;
 using Velneto.RISr2.DataWindow.DataWindowBase;
+using Velneto.RISr2.DataWindow.FormDesigner.Forms;
 using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.DictationControl;
 using Velneto.RISr2.r2Common.Controls;
@@ -199,6 +200,11 @@ public class PanelHelperTests
             Assert.Equal(4, s.Helper.AutoText.TreeView.Nodes.Count);
             Assert.Equal(4, s.Helper.StandardReport.TreeView.Nodes.Count);
             Assert.Equal(new[] { "CT Chest" }, PanelSession.Texts(PanelSession.Find<TreeView>(s.Helper.DecisionTree, "msDecisionTree").Nodes));
+            // Refresh reloads the shown voice commands.
+            s.Tab("tabPageCommands");
+            s.Helper.SMGrammarControl.Clear();
+            s.Helper.Refresh();
+            Assert.NotEmpty(s.Helper.SMGrammarControl.TreeView.Nodes);
 
             s.Director.Close(9001);
             Assert.Equal("CloseReportCompleteEvent", s.Events.Raised.Last());
@@ -667,6 +673,8 @@ public class PanelFieldTests
             Assert.True(Refused(ed, "InternalField"));
             Assert.False(Refused(ed, "JumpPointField", "Size"));
             s.Rs.MoveToStartOfField();
+            // The Exam data window offers no valid node here: its source list stays empty.
+            s.Rs.ValidNodes = new List<string> { "Report.Summary" };
             Assert.True(Refused(ed, "DataField"));
             s.Rs.Document.Select(Story.Header, 0, 0);
             Assert.True(Refused(ed, "UserInputField", "Head"));
@@ -688,6 +696,14 @@ public class PanelFieldTests
             Assert.Equal("[[...]...]", s.Rs.Document.GetText(s.Rs.Document["START" + fields[0].Id]));
             DataField data = (DataField)fields[2];
             Assert.Equal(new object[] { "Report", "Summary", "{Summary}", DocumentArea.Header }, new object[] { data.DataWindow, data.XPathExpression, data.DisplayText, data.DocumentArea });
+
+            // Owned by the main shell while it shows another context, the editor inserts as outside it.
+            using (Form owned = new Form { Owner = new MainShell { curContext = new Panel() } })
+            {
+                s.Rs.MoveToField(fields[0]);
+                s.Rs.MoveToEndOfField();
+                Assert.False(Refused(Editor(s, owned), "JumpPointField", "Depth"));
+            }
         }
     }
 
@@ -711,6 +727,11 @@ public class PanelFieldTests
             update.PerformClick();
             Assert.Equal(new[] { "Findings", "Width" }, s.Rs.DocumentMap.Fields.Select(f => f.Name));
             Assert.Equal(findings.Id, s.Rs.DocumentMap.Fields[1].ParentID);
+            // An update whose insert is refused (no name) keeps the field.
+            PanelSession.Click(tree, 1);
+            name.Text = "";
+            Assert.Equal(1, PanelSession.Answer(() => update.PerformClick()));
+            Assert.Equal(new[] { "Findings", "Width" }, s.Rs.DocumentMap.Fields.Select(f => f.Name));
 
             PanelSession.Click(tree, 1);
             PanelSession.Find<Button>(ed, "btnRemove").PerformClick();

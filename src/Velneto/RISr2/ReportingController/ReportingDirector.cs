@@ -216,10 +216,8 @@ namespace Velneto.RISr2.ReportingController
                             // setting the same system twice does not interrupt dictation.
                             if (mReportingSystem != value)
                                 ((IRecordingSystem)mSpeechMagic).stop("");// stop recording when we change documents
+                            mSpeechMagic.ReportingSystem = value;
                         }
-                        // This line sits outside the null check. In speech mode it throws if
-                        // mSpeechMagic has not been created yet.
-                        mSpeechMagic.ReportingSystem = value;
                     }
 
                     mReportingSystem = value;
@@ -576,7 +574,7 @@ namespace Velneto.RISr2.ReportingController
             get { return _numOfReference; }
         }
 
-        private string mReportTemplateKey;
+        private Queue<string> mReportTemplateKeys = new Queue<string>();
         
 		#endregion
 
@@ -638,6 +636,7 @@ namespace Velneto.RISr2.ReportingController
 			if(LicenseManager.UsageMode != LicenseUsageMode.Designtime)
 			{
 				PersonKey = UserContext.getInstance().userPersonKey;
+				RISDataStore.getInstance().LookupTableChanged -= ReportingDirector_LookupTableChanged;
 				RISDataStore.getInstance().LookupTableChanged += ReportingDirector_LookupTableChanged;
 			}
 
@@ -1206,12 +1205,11 @@ namespace Velneto.RISr2.ReportingController
 					{
 						if (mSpeechMagic.IsRecording())
 						{
-							mReportTemplateKey = aReportTemplateKey;
+							mReportTemplateKeys.Enqueue(aReportTemplateKey);
 
 							mSpeechMagic.QueueNonVocalCommand(SpeechMagicNonVocalCommand.InsertingSection);
-							// The handler removes itself on first call. Two inserts queued before
-							// it fires share the last stored key, and the handler is attached
-							// twice.
+							// Each copy of the handler removes itself and takes the oldest stored
+							// key, so inserts queued before it fires go in once each, in order.
 							mSpeechMagic.OnNonVocalCommandSAInsertEvent += mSpeechMagic_OnNonVocalCommandSAInsertEvent;
 						}
 						else
@@ -1246,9 +1244,10 @@ namespace Velneto.RISr2.ReportingController
 		private void mSpeechMagic_OnNonVocalCommandSAInsertEvent(object sender, EventArgs e)
 		{
 			mSpeechMagic.OnNonVocalCommandSAInsertEvent -= mSpeechMagic_OnNonVocalCommandSAInsertEvent;
+			string wReportTemplateKey = mReportTemplateKeys.Dequeue();
 			if (InsertNormalEvent != null)
 			{
-				InsertNormalEvent(mReportTemplateKey);
+				InsertNormalEvent(wReportTemplateKey);
 				InsertNormalCompletedEvent();
 			}
 		}
@@ -1460,8 +1459,8 @@ namespace Velneto.RISr2.ReportingController
 			if(aSetWorkListMode)
 			{
 				mWorkListMode = true;
-				// Each enable creates a new timer without stopping the previous one, which keeps
-				// its subscription.
+				// Each enable creates a new timer; the previous one is disposed, so it stops.
+				if(mTimerSrollWorklist != null) mTimerSrollWorklist.Dispose();
 				mTimerSrollWorklist = new System.Timers.Timer();
 				mTimerSrollWorklist.Interval = 300;
 				mTimerSrollWorklist.Elapsed += TimerScrollWorklist_Tick;
@@ -1471,7 +1470,7 @@ namespace Velneto.RISr2.ReportingController
 				mWorkListMode = false;
 				if(mTimerSrollWorklist != null)
 				{
-					mTimerSrollWorklist.Stop();
+					mTimerSrollWorklist.Dispose();
 					mTimerSrollWorklist = null;
 				}
 			}

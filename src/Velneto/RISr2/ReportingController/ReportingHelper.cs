@@ -372,7 +372,7 @@ namespace Velneto.RISr2.ReportingController
                 || AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.OpenForm") != AuthLevelEnum.Write
               || UserPreferenceContainer.getInstance().ShowVoiceCommands == false)
                 return;
-            if (AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.VoiceCommands.OpenForm") != AuthLevelEnum.Write)
+            if (AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.VoiceCommands.OpenForm") != AuthLevelEnum.Write)
                 return;
             ReportingDirector.getInstance().LoadGrammarForm(SMGrammarControl);
         }
@@ -770,13 +770,13 @@ namespace Velneto.RISr2.ReportingController
             PanelHeight -= ControlsCollapsedDeltaHeight * ColHeight;
 
             // Fourth, we resize the expanded and resizable controls with the height being captured according to their visibility and the ratio resulting from the controls states
-            if ((ShowRS || this.ultraExpandableGroupBox5.Visible))
+            if ((ShowRS || this.ultraExpandableGroupBox5.Visible) && this.ultraExpandableGroupBox5.Expanded)
                 ultraExpandableGroupBox5.Height = (int)(PanelHeight * ControlColHeight);
-            if ((ShowAT || this.ultraExpandableGroupBox3.Visible))
+            if ((ShowAT || this.ultraExpandableGroupBox3.Visible) && this.ultraExpandableGroupBox3.Expanded)
                 ultraExpandableGroupBox3.Height = (int)(PanelHeight * ControlExpHeight);
-            if ((ShowSA || this.ultraExpandableGroupBox4.Visible))
+            if ((ShowSA || this.ultraExpandableGroupBox4.Visible) && this.ultraExpandableGroupBox4.Expanded)
                 ultraExpandableGroupBox4.Height = (int)(PanelHeight * ControlExpHeight);
-            if ((ShowTemplate || this.ultraExpandableGroupBox2.Visible))
+            if ((ShowTemplate || this.ultraExpandableGroupBox2.Visible) && this.ultraExpandableGroupBox2.Expanded)
                 ultraExpandableGroupBox2.Height = (int)(PanelHeight * ControlColHeight);
             
         }

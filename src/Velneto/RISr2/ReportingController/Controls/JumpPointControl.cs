@@ -159,7 +159,7 @@ namespace Velneto.RISr2.ReportingController.Controls
         //You must be in User Input Text Area in order to insert a Jump Point Field
         if ( this.ParentForm.Owner is MainShell )
         {
-          if ( ( (DocumentEditors)( (MainShell)this.ParentForm.Owner ).curContext ).IsAutotext )
+          if ( ( (MainShell)this.ParentForm.Owner ).curContext is DocumentEditors && ( (DocumentEditors)( (MainShell)this.ParentForm.Owner ).curContext ).IsAutotext )
             bIsJumpPoint = false;
           else
             bIsJumpPoint = cmbFieldType.SelectedItem.ToString() == typeof( JumpPointField ).Name;
@@ -433,7 +433,7 @@ namespace Velneto.RISr2.ReportingController.Controls
           return;
         }
 
-        if ( this.ParentForm != null && ( this.ParentForm.Owner is MainShell ) && ( (DocumentEditors)( (MainShell)this.ParentForm.Owner ).curContext ).IsAutotext )
+        if ( this.ParentForm != null && ( this.ParentForm.Owner is MainShell ) && ( (MainShell)this.ParentForm.Owner ).curContext is DocumentEditors && ( (DocumentEditors)( (MainShell)this.ParentForm.Owner ).curContext ).IsAutotext )
         {
           return;
         }
@@ -580,8 +580,8 @@ namespace Velneto.RISr2.ReportingController.Controls
       }
 
       // Selecting the first entry fills the name and display text through
-      // cmbDataSource_SelectedIndexChanged. If the list is empty, setting index 0 throws.
-      if ( cmbDataSource.SelectedIndex == -1 ) cmbDataSource.SelectedIndex = 0;
+      // cmbDataSource_SelectedIndexChanged. An empty list is left without a selection.
+      if ( cmbDataSource.SelectedIndex == -1 && cmbDataSource.Items.Count > 0 ) cmbDataSource.SelectedIndex = 0;
     }
 
     private void txtName_TextChanged( object sender, EventArgs e )
@@ -609,9 +609,16 @@ namespace Velneto.RISr2.ReportingController.Controls
       // Update is a delete followed by an insert, in this order. The field chosen in the tree is
       // removed first, then the edited values are inserted at the cursor. This only replaces the
       // same field because FieldValueChanged enables Update only when the tree field is the field
-      // under the cursor.
+      // under the cursor. When the insert is refused, the removed field is put back in its place.
+      Field wRemoved = documentMapViewer1.ActiveNode == null ? null : _Wp.DocumentMap.GetFieldById( documentMapViewer1.ActiveNode.Key );
       btnRemove.PerformClick();
+      int iFieldCount = _Wp.DocumentMap.Fields.Count;
       btnInsert.PerformClick();
+      if ( wRemoved != null && _Wp.DocumentMap.Fields.Count == iFieldCount )
+      {
+        _Wp.InsertField( ref wRemoved );
+        documentMapViewer1.LoadJumpPoints();
+      }
     }
 
     #endregion
