@@ -504,6 +504,13 @@ public class PanelListTests
             s.Tab("tabPageDecisionTree");
             Assert.Empty(tv.Nodes);
             Assert.True(noData.Visible);
+
+            // Populated before it has a window: its Load, when shown, keeps the tree built.
+            r2ReportingController.Controls.DecisionTree early = new r2ReportingController.Controls.DecisionTree();
+            early.Populate(new List<decimal> { 501 });
+            s.Form.Controls.Add(early);
+            PanelSession.Pump();
+            Assert.Equal(new[] { 1 }, early.Controls.Find("msDecisionTree", false).Select(c => ((TreeView)c).Nodes.Count));
         }
     }
 

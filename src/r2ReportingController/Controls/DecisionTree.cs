@@ -215,7 +215,8 @@ namespace r2ReportingController.Controls
 
 		private void DecisionTree_Load(object sender, EventArgs e)
 		{
-			if (!UserPreferenceContainer.getInstance().ShowReportHelper || !UserPreferenceContainer.getInstance().ShowDecisionTree)
+			// Populate may have built the manager before the first Load.
+			if (m != null || !UserPreferenceContainer.getInstance().ShowReportHelper || !UserPreferenceContainer.getInstance().ShowDecisionTree)
 			{
 				return;
 			}
