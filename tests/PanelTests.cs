@@ -601,6 +601,10 @@ public class PanelFieldTests
             s.Rs.Document.Select(Story.Main, 0, 0);
             s.Helper.MoveToFirstUserInput(false);
             Assert.Same(findings, s.Rs.GetCurrentField());
+            // A first root "Addendum" with no fields within is itself the first input.
+            findings.Name = "Addendum";
+            s.Helper.MoveToFirstUserInput(true);
+            Assert.Same(findings, s.Rs.GetCurrentField());
 
             s.Director.Close(9001);
             s.Context = null;
