@@ -527,6 +527,10 @@ public class PanelListTests
             tv.SelectedNode = tv.Nodes[1];
             PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
             Assert.Equal(new[] { "InsertTemplateEvent(802)", "InsertTemplateCompletedEvent" }, s.Events.Raised);
+            // The next exam has no study series: no series templates are left from this one.
+            s.Context.DSC.spsDetail.REQUESTED_PROCEDURE[0].SetSTUDY_SERIES_KEYNull();
+            s.Helper.RPTTemplateSelector.Populate(s.Context, TestHost.Config.DocumentTypeDiagnosticReport);
+            Assert.Equal(new[] { "(501) CT Chest - CT chest standard" }, PanelSession.Texts(tv.Nodes));
         }
     }
 

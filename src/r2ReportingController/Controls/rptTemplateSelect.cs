@@ -19,8 +19,8 @@ namespace r2ReportingController.Controls
         Velneto.RISr2.Datastore.WebReference.StudySeries wStudySeriesDS = new Velneto.RISr2.Datastore.WebReference.StudySeries();
         Velneto.RISr2.Datastore.WebReference.SPSCodes _SPSCodes = new Velneto.RISr2.Datastore.WebReference.SPSCodes();
         /// <summary>
-        /// Starts empty so the count check in Refresh works when the exam has no study series;
-        /// otherwise it keeps the rows from the last series loaded.
+        /// Emptied each time Refresh fills the tree, so the count check works when the exam has no
+        /// study series; otherwise it holds the rows of the exam's series.
         /// </summary>
         private Velneto.RISr2.Datastore.WebReference.Document.DOCUMENTRow[] wSeriesDocumentsRows
             = new Velneto.RISr2.Datastore.WebReference.Document.DOCUMENTRow[0];
@@ -87,8 +87,9 @@ namespace r2ReportingController.Controls
                     // is used to find the table.
                     ReportTemplate = (Velneto.RISr2.Datastore.WebReference.ReportTemplate)RISDataStore.getInstance().getLookupTable(ReportTemplate.DataSetName);
                     Velneto.RISr2.Datastore.WebReference.Document.DOCUMENTRow[] wDocumentsRows;
-                    // Series templates are only reloaded when the requested procedure has a series
-                    // key, so an exam without a series shows the rows kept from before.
+                    // Series templates are only loaded when the requested procedure has a series
+                    // key, so an exam without a series shows none.
+                    wSeriesDocumentsRows = new Velneto.RISr2.Datastore.WebReference.Document.DOCUMENTRow[0];
                     if (!mDSC.DSC.spsDetail.REQUESTED_PROCEDURE[0].IsSTUDY_SERIES_KEYNull())
                     {
                         RISDataStore.getInstance().getLookupTable(wStudySeriesDS, wStudySeriesDS.STUDY_SERIES, Velneto.RISr2.Datastore.DSDetails.StudySeries.STUDY_SERIES.STUDY_SERIES_KEYColumn,
