@@ -455,9 +455,9 @@ public class PanelListTests
             Func<TreeNode, IEnumerable<string>> flat = null;
             flat = n => new[] { n.Text }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(c => flat(c).Select(t => "  " + t)));
             found = results.Nodes.Cast<TreeNode>().SelectMany(flat).ToArray();
-            if (found.Length == 0)
-                return true;
-            Assert.True(results.Nodes[0].Bounds.Top >= 0, "the result tree is laid out");
+            if (found.Length > 0)
+                Assert.True(results.Nodes[0].Bounds.Top >= 0, "the result tree is laid out");
+            // With no match, Insert (left enabled by the search before) does nothing.
             PanelSession.Menu(results, "insertToolStripMenuItem");
             return true;
         });

@@ -301,10 +301,10 @@ namespace r2ReportingController.Controls
                 TreeView = (TreeView)controls[0];
             }
 
-            if (TreeView != null)
+            if (TreeView != null && TreeView.SelectedNode != null)
             {
-                // This assumes a node is selected. Search always selects the first match, but an
-                // empty result tree has no selection.
+                // Search always selects the first match, but an empty result tree has no selection
+                // and inserts nothing.
                 mSearchTree.Insert(TreeView.SelectedNode.Name, true, false);
             }
         }
