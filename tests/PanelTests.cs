@@ -472,8 +472,8 @@ public class PanelListTests
             s.Watch("InsertAutoTextEvent", "InsertNormalEvent", "InsertNormalCompletedEvent");
             s.Open();
             s.Tab("tabPageAutoText");
-            Assert.Equal(new[] { "Normal chest (added by me)", "All Personal", "  CT Chest", "    Normal chest", "    Chest comparison",
-                "Chest comparison", "All Organizational", "  CT Chest" }, Search(s.Helper.AutoText, "CHEST"));
+            Assert.Equal(new[] { "Normal chest (added by me)", "All Personal", "  CT Chest", "    Normal chest",
+                "Chest comparison", "All Organizational", "  CT Chest", "    Chest comparison" }, Search(s.Helper.AutoText, "CHEST"));
             // The "(added by me)" / "(added by a user)" of the texts is not part of the names.
             Assert.Empty(Search(s.Helper.AutoText, "added"));
             Assert.Equal(new[] { "Normal CT chest (added by me)", "All Personal", "  CT Chest", "    Normal CT chest" }, Search(s.Helper.StandardReport, " ct "));

@@ -125,18 +125,17 @@ namespace r2ReportingController.Controls
             ClearTree();
 
             SearchThread = new Thread(Search);
-            SearchThread.Start();
+            SearchThread.Start(tbxAutoTextDesc.Text);
         }
 
 
         /// <summary>
-        /// Runs on the worker thread. The result tree is built off-screen here and is only added to
-        /// the form by DisplayResultsTree.
+        /// Runs on the worker thread, with the search text read on the UI thread. The result tree is
+        /// built off-screen here and is only added to the form by DisplayResultsTree.
         /// </summary>
-        private void Search()
+        private void Search(object aText)
         {
-            // This reads the text box from the worker thread, not the UI thread.
-            List<TreeNode> lstNodes = mSearchTree.Search(tbxAutoTextDesc.Text);
+            List<TreeNode> lstNodes = mSearchTree.Search((string)aText);
             TreeView TreeView = new TreeView();
 
             if (mRightToLeft)
@@ -151,6 +150,8 @@ namespace r2ReportingController.Controls
                 if (lstNodes.Count > 0)
                 {
                     ClearNodes(TreeView.Nodes);
+                    // The copy of each found node, so that a child goes under its own parent's copy.
+                    Dictionary<TreeNode, TreeNode> copies = new Dictionary<TreeNode, TreeNode>();
 
                     foreach (TreeNode atNode in lstNodes)
                     {
@@ -162,16 +163,14 @@ namespace r2ReportingController.Controls
                         newNode.Tag = atNode.Tag;
                         newNode.ForeColor = atNode.ForeColor;
                         newNode.Name = atNode.Name;
+                        copies[atNode] = newNode;
 
                         //add the node to the tree
                         TreeNode FoundNode = null;
                         if (atNode.Parent != null)
                         {
-                            // A parent is matched by its text alone, and only three levels deep (0
-                            // to 2). With two parents of the same text, the first one found gets
-                            // the child. A parent that has not been added yet sends the child to
-                            // the root.
-                            GetNode(atNode.Parent.Text, TreeView.Nodes, 0, ref FoundNode);
+                            // The search lists each parent before its children, so its copy is already made.
+                            copies.TryGetValue(atNode.Parent, out FoundNode);
                         }
                         else
                         {
@@ -238,27 +237,6 @@ namespace r2ReportingController.Controls
         }
 
         /// <summary>
-        /// Depth-first search by node text. The search stops once FoundNode is set. Callers must
-        /// pass FoundNode as null.
-        /// </summary>
-        private void GetNode(string text, TreeNodeCollection nodes, int level, ref TreeNode FoundNode)
-        {
-            foreach (TreeNode node in nodes)
-            {
-                if (FoundNode != null) return;
-                if (node.Text.Equals(text))
-                {
-                    FoundNode = node;
-                    return;
-                }
-                else if (level < 2)
-                {
-                    GetNode(text, node.Nodes, level + 1, ref FoundNode);
-                }
-            }
-        }
-
-        /// <summary>
         /// Children are cleared before their parents, from the bottom up. An empty or null
         /// collection returns at once.
         /// </summary>
@@ -286,7 +264,8 @@ namespace r2ReportingController.Controls
             }
             else
             {
-                btnSearch.Enabled = true;
+                // A running search keeps Search off: the stored tree is enabled again once it ends.
+                btnSearch.Enabled = mSearchTree.Enabled;
                 btnCancelSearch.Enabled = true;
                 btnCancelSearch.Text = GUIIntercept.ApplyTranslation("Clear");
             }
@@ -385,6 +364,7 @@ namespace r2ReportingController.Controls
                 TreeView.AfterSelect -= new TreeViewEventHandler(this.treeAfterSelect);
                 TreeView.NodeMouseClick -= new TreeNodeMouseClickEventHandler(this.tvSearchResults_NodeMouseClick);
                 TreeView.NodeMouseDoubleClick -= new TreeNodeMouseClickEventHandler(this.tvSearchResults_NodeMouseDoubleClick);
+                TreeView.Dispose();
 
                 TreeView = null;
             }
