@@ -343,6 +343,7 @@ namespace r2ReportingController.Controls {
             if (disposing && (components != null))
             {
                 components.Dispose();
+                mTreeFont.Dispose();
             }
             base.Dispose(disposing);
         }
