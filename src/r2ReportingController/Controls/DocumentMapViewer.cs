@@ -227,7 +227,7 @@ namespace r2ReportingController.Controls
     public void Reset()
     {
       ReflectionHelper.ClearControlsWithDispose(tvFieldList.Nodes);
-      _Wp = null;
+      Wp = null;
       tvFieldList.Override.SortComparer = null;
       tvFieldList.Override.Sort = SortType.None;
     }
@@ -407,7 +407,7 @@ namespace r2ReportingController.Controls
 
     protected override void Dispose(bool disposing)
     {
-      _Wp = null;
+      Wp = null;
       if (disposing)
       {
         if (components != null)
