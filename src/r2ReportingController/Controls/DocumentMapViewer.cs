@@ -156,7 +156,7 @@ namespace r2ReportingController.Controls
 
     /// <summary>
     /// If the first root is the "Addendum" field, the jump goes to its first child when it has
-    /// children and aConsiderJumpFields is set.
+    /// children; an Addendum without children is itself the first input.
     /// </summary>
     public void MoveToFirstUserInputField(bool aConsiderJumpFields)
     {
@@ -165,7 +165,7 @@ namespace r2ReportingController.Controls
         Field fieldFirst = tvFieldList.Nodes[0].Tag as Field;
         if (fieldFirst.Name == "Addendum")
         {
-          if (tvFieldList.Nodes[0].HasNodes && aConsiderJumpFields)
+          if (tvFieldList.Nodes[0].HasNodes)
           {
             fieldFirst = (tvFieldList.Nodes[0].Nodes[0].Tag as Field);
           }
