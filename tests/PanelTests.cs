@@ -461,9 +461,9 @@ public class PanelListTests
             Func<TreeNode, IEnumerable<string>> flat = null;
             flat = n => new[] { n.Text }.Concat(n.Nodes.Cast<TreeNode>().SelectMany(c => flat(c).Select(t => "  " + t)));
             found = results.Nodes.Cast<TreeNode>().SelectMany(flat).ToArray();
-            if (found.Length == 0)
-                return true;
-            Assert.True(results.Nodes[0].Bounds.Top >= 0, "the result tree is laid out");
+            if (found.Length > 0)
+                Assert.True(results.Nodes[0].Bounds.Top >= 0, "the result tree is laid out");
+            // With no match, Insert (left enabled by the search before) does nothing.
             PanelSession.Menu(results, "insertToolStripMenuItem");
             return true;
         });
@@ -478,8 +478,8 @@ public class PanelListTests
             s.Watch("InsertAutoTextEvent", "InsertNormalEvent", "InsertNormalCompletedEvent");
             s.Open();
             s.Tab("tabPageAutoText");
-            Assert.Equal(new[] { "Normal chest (added by me)", "All Personal", "  CT Chest", "    Normal chest", "    Chest comparison",
-                "Chest comparison", "All Organizational", "  CT Chest" }, Search(s.Helper.AutoText, "CHEST"));
+            Assert.Equal(new[] { "Normal chest (added by me)", "All Personal", "  CT Chest", "    Normal chest",
+                "Chest comparison", "All Organizational", "  CT Chest", "    Chest comparison" }, Search(s.Helper.AutoText, "CHEST"));
             // The "(added by me)" / "(added by a user)" of the texts is not part of the names.
             Assert.Empty(Search(s.Helper.AutoText, "added"));
             Assert.Equal(new[] { "Normal CT chest (added by me)", "All Personal", "  CT Chest", "    Normal CT chest" }, Search(s.Helper.StandardReport, " ct "));
@@ -510,6 +510,13 @@ public class PanelListTests
             s.Tab("tabPageDecisionTree");
             Assert.Empty(tv.Nodes);
             Assert.True(noData.Visible);
+
+            // Populated before it has a window: its Load, when shown, keeps the tree built.
+            r2ReportingController.Controls.DecisionTree early = new r2ReportingController.Controls.DecisionTree();
+            early.Populate(new List<decimal> { 501 });
+            s.Form.Controls.Add(early);
+            PanelSession.Pump();
+            Assert.Equal(new[] { 1 }, early.Controls.Find("msDecisionTree", false).Select(c => ((TreeView)c).Nodes.Count));
         }
     }
 
@@ -526,6 +533,10 @@ public class PanelListTests
             tv.SelectedNode = tv.Nodes[1];
             PanelSession.Menu(s.Helper.Template, "insertToolStripMenuItem");
             Assert.Equal(new[] { "InsertTemplateEvent(802)", "InsertTemplateCompletedEvent" }, s.Events.Raised);
+            // The next exam has no study series: no series templates are left from this one.
+            s.Context.DSC.spsDetail.REQUESTED_PROCEDURE[0].SetSTUDY_SERIES_KEYNull();
+            s.Helper.RPTTemplateSelector.Populate(s.Context, TestHost.Config.DocumentTypeDiagnosticReport);
+            Assert.Equal(new[] { "(501) CT Chest - CT chest standard" }, PanelSession.Texts(tv.Nodes));
         }
     }
 
@@ -599,6 +610,10 @@ public class PanelFieldTests
             Assert.False(tree.Nodes[0].HasNodes);
             s.Rs.Document.Select(Story.Main, 0, 0);
             s.Helper.MoveToFirstUserInput(false);
+            Assert.Same(findings, s.Rs.GetCurrentField());
+            // A first root "Addendum" with no fields within is itself the first input.
+            findings.Name = "Addendum";
+            s.Helper.MoveToFirstUserInput(true);
             Assert.Same(findings, s.Rs.GetCurrentField());
 
             s.Director.Close(9001);
