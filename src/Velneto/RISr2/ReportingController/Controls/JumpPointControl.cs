@@ -159,7 +159,7 @@ namespace Velneto.RISr2.ReportingController.Controls
         //You must be in User Input Text Area in order to insert a Jump Point Field
         if ( this.ParentForm.Owner is MainShell )
         {
-          if ( ( (MainShell)this.ParentForm.Owner ).curContext is DocumentEditors && ( (DocumentEditors)( (MainShell)this.ParentForm.Owner ).curContext ).IsAutotext )
+          if ( ( (MainShell)this.ParentForm.Owner ).curContext is DocumentEditors wEditors && wEditors.IsAutotext )
             bIsJumpPoint = false;
           else
             bIsJumpPoint = cmbFieldType.SelectedItem.ToString() == typeof( JumpPointField ).Name;
@@ -433,7 +433,7 @@ namespace Velneto.RISr2.ReportingController.Controls
           return;
         }
 
-        if ( this.ParentForm != null && ( this.ParentForm.Owner is MainShell ) && ( (MainShell)this.ParentForm.Owner ).curContext is DocumentEditors && ( (DocumentEditors)( (MainShell)this.ParentForm.Owner ).curContext ).IsAutotext )
+        if ( this.ParentForm != null && ( this.ParentForm.Owner is MainShell ) && ( (MainShell)this.ParentForm.Owner ).curContext is DocumentEditors wEditors && wEditors.IsAutotext )
         {
           return;
         }
