@@ -237,27 +237,6 @@ namespace r2ReportingController.Controls
         }
 
         /// <summary>
-        /// Depth-first search by node text. The search stops once FoundNode is set. Callers must
-        /// pass FoundNode as null.
-        /// </summary>
-        private void GetNode(string text, TreeNodeCollection nodes, int level, ref TreeNode FoundNode)
-        {
-            foreach (TreeNode node in nodes)
-            {
-                if (FoundNode != null) return;
-                if (node.Text.Equals(text))
-                {
-                    FoundNode = node;
-                    return;
-                }
-                else if (level < 2)
-                {
-                    GetNode(text, node.Nodes, level + 1, ref FoundNode);
-                }
-            }
-        }
-
-        /// <summary>
         /// Children are cleared before their parents, from the bottom up. An empty or null
         /// collection returns at once.
         /// </summary>
