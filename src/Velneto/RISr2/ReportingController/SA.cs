@@ -32,7 +32,7 @@ namespace Velneto.RISr2.ReportingController
 
         public SA()
         {
-            Logger.Log((decimal) 0x18e0c, "Loading Started:" + DateTime.Now.TimeOfDay);
+            Logger.Log(101900m, "Loading Started:" + DateTime.Now.TimeOfDay);
             this.InitializeComponent();
             // The base InitializeComponent runs after this class's own, and the sorter and edit
             // mode are set afterwards so they apply to the tree the base creates.
@@ -40,7 +40,7 @@ namespace Velneto.RISr2.ReportingController
             base.treeView.TreeViewNodeSorter = new NodeSorter();
             base.BorderStyle = BorderStyle.None;
             base.mEditMode = EditMode.StandardReport;
-            Logger.Log((decimal) 0x18e0c, "Loading Finished:" + DateTime.Now.TimeOfDay);
+            Logger.Log(101900m, "Loading Finished:" + DateTime.Now.TimeOfDay);
         }
 
         protected void AddStandardAnswerToTree(AUTO_TEXTRow aRow)
@@ -55,7 +55,7 @@ namespace Velneto.RISr2.ReportingController
             {
                 // This branch is reached only when the owner key is not null, so the fallback
                 // value is never used.
-                decimal ownerKey = !aRow.IsOWNER_PERSON_KEYNull() ? aRow.OWNER_PERSON_KEY : new decimal(-1, -1, -1, true, 0);
+                decimal ownerKey = !aRow.IsOWNER_PERSON_KEYNull() ? aRow.OWNER_PERSON_KEY : decimal.MinValue;
                 if (ownerKey == UserContext.getInstance().userPersonKey)
                 {
                     text = $" ({GUIIntercept.ApplyTranslation("added by me")})";
@@ -79,7 +79,7 @@ namespace Velneto.RISr2.ReportingController
 
         protected override void deleteToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Logger.Log((decimal) 0x18e18);
+            Logger.Log(101912m);
             // The node Name holds the AUTO_TEXT_KEY as text (set in AddStandardAnswerToTree), so
             // it is parsed back to look up the row. A null SelectedNode would throw here.
             AUTO_TEXTRow standardAnswer = mDSStandardReportAll.AUTO_TEXT.FindByAUTO_TEXT_KEY(decimal.Parse(treeView.SelectedNode.Name));
@@ -99,11 +99,11 @@ namespace Velneto.RISr2.ReportingController
             }
             else
             {
-                foreach (AUTO_TEXT_X_PERSONRow sa2 in standardAnswer.GetAUTO_TEXT_X_PERSONRows())
+                foreach (AUTO_TEXT_X_PERSONRow sa in standardAnswer.GetAUTO_TEXT_X_PERSONRows())
                 {
-                    if (sa2.RADIOLOGIST_PERSON_KEY == mPersonKey)
+                    if (sa.RADIOLOGIST_PERSON_KEY == mPersonKey)
                     {
-                        sa2.Delete();
+                        sa.Delete();
                     }
                 }
             }
@@ -125,7 +125,7 @@ namespace Velneto.RISr2.ReportingController
 
         protected override void Dispose(bool disposing)
         {
-            Logger.Log((decimal) 0x18e0b);
+            Logger.Log(101899m);
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
@@ -140,7 +140,7 @@ namespace Velneto.RISr2.ReportingController
             this.AutoScaleMode = AutoScaleMode.None;
             this.Font = new Font("Arial", 9f, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.Name = "SA";
-            base.Size = new Size(0xaf, 0xad);
+            base.Size = new Size(175, 173);
             base.ResumeLayout(false);
         }
 
@@ -167,12 +167,12 @@ namespace Velneto.RISr2.ReportingController
             // 1234 it reads "RADIOLOGIST_PERSON_KEY = 1234". These arrays are snapshots and are
             // only refreshed when LoadDataSets runs again.
             this.CurrentPersonSARows = (AUTO_TEXT_X_PERSONRow[])mDSStandardReportAll.AUTO_TEXT_X_PERSON.Select($"{mDSStandardReportAll.AUTO_TEXT_X_PERSON.RADIOLOGIST_PERSON_KEYColumn} = {mPersonKey}");
-            this.SARows = (AUTO_TEXTRow[])mDSStandardReportAll.AUTO_TEXT.Select($"{mDSStandardReportAll.AUTO_TEXT.AUTO_TEXT_TYPE_KEYColumn} = {((SystemConfiguration) GUIConfiguration.getInstance()).DocumentContentStandardAnswer}");
+            this.SARows = (AUTO_TEXTRow[])mDSStandardReportAll.AUTO_TEXT.Select($"{mDSStandardReportAll.AUTO_TEXT.AUTO_TEXT_TYPE_KEYColumn} = {GUIConfiguration.getInstance().DocumentContentStandardAnswer}");
         }
 
         protected override void LoadOrg()
         {
-            Logger.Log((decimal) 0x18e1e);
+            Logger.Log(101918m);
             foreach (AUTO_TEXTRow sa in this.SARows)
             {
                 // Organisation-wide normals are only those with no personal assignment and no
@@ -192,13 +192,13 @@ namespace Velneto.RISr2.ReportingController
 
         protected override void LoadOrgProcedure()
         {
-            Logger.Log((decimal) 0x18e20);
+            Logger.Log(101920m);
             // An empty key list would produce "in ()", which is not a valid DataTable filter
             // expression, so procedure matching is skipped when the exam has no procedures.
             if (mStudyCodeKeys.Count > 0)
             {
                 StringBuilder builder = new StringBuilder();
-                string str = string.Empty;
+                string codes = string.Empty;
                 foreach (AUTO_TEXTRow sa in this.SARows)
                 {
                     // Only unassigned (organisation) rows are matched against the exam's
@@ -208,14 +208,14 @@ namespace Velneto.RISr2.ReportingController
                         // The key list is rebuilt for every row although mStudyCodeKeys does not
                         // change inside the loop. With keys 12 and 40 it reads "12, 40", giving a
                         // filter such as "AUTO_TEXT_KEY = 7 and SPS_CODE_KEY in (12, 40)".
-                        str = string.Join(", ", mStudyCodeKeys.ToArray().Select(p => p.ToString()).ToArray());
+                        codes = string.Join(", ", mStudyCodeKeys.ToArray().Select(p => p.ToString()).ToArray());
                         builder.Append(mDSStandardReportAll.AUTO_TEXT_X_SPS.AUTO_TEXT_KEYColumn.ColumnName);
                         builder.Append(" = ");
                         builder.Append(sa.AUTO_TEXT_KEY);
                         builder.Append(" and ");
                         builder.Append(mDSStandardReportAll.AUTO_TEXT_X_SPS.SPS_CODE_KEYColumn.ColumnName);
                         builder.Append(" in (");
-                        builder.Append(str);
+                        builder.Append(codes);
                         builder.Append(")");
                         if (mDSStandardReportAll.AUTO_TEXT_X_SPS.Select(builder.ToString()).Length > 0)
                         {
@@ -235,7 +235,7 @@ namespace Velneto.RISr2.ReportingController
 
         protected override void LoadPersonal()
         {
-            Logger.Log((decimal) 0x18e21);
+            Logger.Log(101921m);
             foreach (AUTO_TEXT_X_PERSONRow sap in this.CurrentPersonSARows)
             {
                 // FindByAUTO_TEXT_KEY returns null for a key missing from AUTO_TEXT, and the next
@@ -243,7 +243,7 @@ namespace Velneto.RISr2.ReportingController
                 AUTO_TEXTRow saRow = mDSStandardReportAll.AUTO_TEXT.FindByAUTO_TEXT_KEY(sap.AUTO_TEXT_KEY);
                 // Personal rows can point at auto texts of any type, so the type is checked again
                 // here; rows linked to procedures are left to LoadPersonalProcedure.
-                if ((saRow.AUTO_TEXT_TYPE_KEY == ((SystemConfiguration) GUIConfiguration.getInstance()).DocumentContentStandardAnswer) && (saRow.GetAUTO_TEXT_X_SPSRows().Length == 0))
+                if ((saRow.AUTO_TEXT_TYPE_KEY == GUIConfiguration.getInstance().DocumentContentStandardAnswer) && (saRow.GetAUTO_TEXT_X_SPSRows().Length == 0))
                 {
                     ReportingDirector.getInstance().UpdateVoiceCommand(saRow, false);
                     this.AddStandardAnswerToTree(saRow);
@@ -257,24 +257,24 @@ namespace Velneto.RISr2.ReportingController
 
         protected override void LoadPersonalProcedure()
         {
-            Logger.Log((decimal) 0x18e24);
+            Logger.Log(101924m);
             if (mStudyCodeKeys.Count > 0)
             {
                 StringBuilder builder = new StringBuilder();
-                string str = string.Empty;
+                string codes = string.Empty;
                 foreach (AUTO_TEXT_X_PERSONRow sap in this.CurrentPersonSARows)
                 {
                     AUTO_TEXTRow saRow = mDSStandardReportAll.AUTO_TEXT.FindByAUTO_TEXT_KEY(sap.AUTO_TEXT_KEY);
-                    if (saRow.AUTO_TEXT_TYPE_KEY == ((SystemConfiguration) GUIConfiguration.getInstance()).DocumentContentStandardAnswer)
+                    if (saRow.AUTO_TEXT_TYPE_KEY == GUIConfiguration.getInstance().DocumentContentStandardAnswer)
                     {
-                        str = string.Join(", ", mStudyCodeKeys.ToArray().Select(p => p.ToString()).ToArray());
+                        codes = string.Join(", ", mStudyCodeKeys.ToArray().Select(p => p.ToString()).ToArray());
                         builder.Append(mDSStandardReportAll.AUTO_TEXT_X_SPS.AUTO_TEXT_KEYColumn.ColumnName);
                         builder.Append(" = ");
                         builder.Append(sap.AUTO_TEXT_KEY);
                         builder.Append(" and ");
                         builder.Append(mDSStandardReportAll.AUTO_TEXT_X_SPS.SPS_CODE_KEYColumn.ColumnName);
                         builder.Append(" in (");
-                        builder.Append(str);
+                        builder.Append(codes);
                         builder.Append(")");
                         if (mDSStandardReportAll.AUTO_TEXT_X_SPS.Select(builder.ToString()).Length > 0)
                         {
@@ -294,7 +294,7 @@ namespace Velneto.RISr2.ReportingController
 
         protected override void newToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Logger.Log((decimal) 0x18e28);
+            Logger.Log(101928m);
             // A new, unattached row is passed to the dialog; the dialog decides whether it is
             // added. The tree is repopulated either way.
             using (PropertiesForm pf = new PropertiesForm(mDSStandardReportAll.AUTO_TEXT.NewAUTO_TEXTRow(), false, true))
@@ -311,7 +311,7 @@ namespace Velneto.RISr2.ReportingController
 
         public override void Populate(List<decimal> aStudyCodeKeys)
         {
-            Logger.Log((decimal) 0x18e29);
+            Logger.Log(101929m);
             PerformanceLogger.Log("CD - PerformanceLog", $"Thread ID: {Thread.CurrentThread.ManagedThreadId} SA Populate started");
             Stopwatch sw = new Stopwatch();
             sw.Start();
@@ -328,14 +328,14 @@ namespace Velneto.RISr2.ReportingController
                     // The tree is rebuilt only if the person or the set of procedure keys changed.
                     // The comparison ignores order, so the same keys in another order do not
                     // trigger a rebuild.
-                    bool b = mPersonKey != ReportingDirector.getInstance().PersonKey;
+                    bool personChanged = mPersonKey != ReportingDirector.getInstance().PersonKey;
                     mPersonKey = ReportingDirector.getInstance().PersonKey;
-                    bool b2 = !ListHelper.ScrambledEquals<decimal>(mStudyCodeKeys, aStudyCodeKeys);
+                    bool codesChanged = !ListHelper.ScrambledEquals<decimal>(mStudyCodeKeys, aStudyCodeKeys);
                     // The new list is stored by reference, so later changes the caller makes to it
                     // also change mStudyCodeKeys and affect the next comparison.
                     mStudyCodeKeys = aStudyCodeKeys;
                     ReportingHelper.getInstance().StudyCodeKeys = aStudyCodeKeys;
-                    if (b || b2)
+                    if (personChanged || codesChanged)
                     {
                         PerformanceLogger.Log("CD - PerformanceLog", $"Thread ID: {Thread.CurrentThread.ManagedThreadId} SA BuildTreeNodes started");
                         Stopwatch sw2 = new Stopwatch();
@@ -356,7 +356,7 @@ namespace Velneto.RISr2.ReportingController
 
         protected override void previewToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Logger.Log((decimal) 0x19225);
+            Logger.Log(102949m);
             // Opened read-only (second argument true), so there is no repopulate afterwards, only
             // a redraw of the document.
             using (PropertiesForm pf = new PropertiesForm(mDSStandardReportAll.AUTO_TEXT.FindByAUTO_TEXT_KEY(decimal.Parse(treeView.SelectedNode.Name)), true, true))
@@ -385,7 +385,7 @@ namespace Velneto.RISr2.ReportingController
 
         protected override void editToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Logger.Log((decimal) 0x18e1b);
+            Logger.Log(101915m);
             using (PropertiesForm pf = new PropertiesForm(mDSStandardReportAll.AUTO_TEXT.FindByAUTO_TEXT_KEY(decimal.Parse(treeView.SelectedNode.Name)), false, true))
             {
                 pf.ShowDialog();
