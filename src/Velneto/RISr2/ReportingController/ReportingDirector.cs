@@ -215,7 +215,7 @@ namespace Velneto.RISr2.ReportingController
                             // Recording is stopped only when the document actually changes, so
                             // setting the same system twice does not interrupt dictation.
                             if (mReportingSystem != value)
-                                ((IRecordingSystem)mSpeechMagic).stop("");// stop recording when we change documents
+                                mSpeechMagic.stop("");// stop recording when we change documents
                             mSpeechMagic.ReportingSystem = value;
                         }
                     }
@@ -513,7 +513,7 @@ namespace Velneto.RISr2.ReportingController
 
 		public bool UseSpeechMagicForHardWareEventsHandling
 		{
-			get { return ((SystemConfiguration)GUIConfiguration.getInstance()).PhilipsHardWareEventsHandling == "S"; }
+			get { return GUIConfiguration.getInstance().PhilipsHardWareEventsHandling == "S"; }
 		}
 
 		public bool IsFinalizing
@@ -640,7 +640,7 @@ namespace Velneto.RISr2.ReportingController
 				RISDataStore.getInstance().LookupTableChanged += ReportingDirector_LookupTableChanged;
 			}
 
-            wShowTiming = ((SystemConfiguration)GUIConfiguration.getInstance()).ReportingShowPerformanceTime;
+            wShowTiming = GUIConfiguration.getInstance().ReportingShowPerformanceTime;
             if (wShowTiming)
             {
                 sw = new Stopwatch();
@@ -852,7 +852,7 @@ namespace Velneto.RISr2.ReportingController
 				{
 					_FastUserSwitchInProgress = false;
 					//SyncAutoOnSwitchUser ?
-					if(((SystemConfiguration)GUIConfiguration.getInstance()).SMSyncAutoOnSwitchUser==false)
+					if(GUIConfiguration.getInstance().SMSyncAutoOnSwitchUser==false)
 					{
 						Logger.Log(100446m);
 						return true;
@@ -970,15 +970,13 @@ namespace Velneto.RISr2.ReportingController
 
 		public void ChangeRecognizer(string aRecognizer)
 		{
-			string wEventParam = aRecognizer;
-
 			if(mStaticSoundRecorder.recordingSystem is speechMagicInterface)
 			{
 				mRecordingMode = ReportingMode.PHILIPS_SPEECH;
 				Recognizer wRecognizer = Recognizer.Both;
 				// Any string other than "Command" or "Dictation" selects both recognizers.
-				if(wEventParam == "Command") wRecognizer = Recognizer.Command;
-				else if(wEventParam == "Dictation") wRecognizer = Recognizer.Dictation;
+				if(aRecognizer == "Command") wRecognizer = Recognizer.Command;
+				else if(aRecognizer == "Dictation") wRecognizer = Recognizer.Dictation;
 
 				if(mSpeechMagic != null)
 				{
@@ -1107,7 +1105,7 @@ namespace Velneto.RISr2.ReportingController
 		public void InsertAutoText(string aDocFile, bool aByClick, bool aOverrideUserInputRule, bool isSystemValueTypeAutoText = false)
 		{
 			// speedup
-			var hide = ((SystemConfiguration)GUIConfiguration.getInstance()).SmoothATAddition;
+			var hide = GUIConfiguration.getInstance().SmoothATAddition;
 
 			// The loading screen is removed in the finally block even on the early returns below,
 			// so the MDI child never stays hidden.
@@ -1190,7 +1188,7 @@ namespace Velneto.RISr2.ReportingController
 			else
 			{
 				// speedup
-				var hide = ((SystemConfiguration)GUIConfiguration.getInstance()).SmoothATAddition;
+				var hide = GUIConfiguration.getInstance().SmoothATAddition;
 
 				if (hide) {
 					GuiHelper.ActiveMdiChild.Tag = "NoBWNoPatientIdentificationNoSuspendLayout";
@@ -1344,7 +1342,7 @@ namespace Velneto.RISr2.ReportingController
 				{
 					if (mSpeechMagic != null)
 					{
-						((IRecordingSystem)mSpeechMagic).AcousticFeedback = mAcousticFeedback;
+						mSpeechMagic.AcousticFeedback = mAcousticFeedback;
 						mSpeechMagic.AutoPunctuation = mAutoPunctuation;
 					}
 				}
@@ -1354,7 +1352,7 @@ namespace Velneto.RISr2.ReportingController
 				}
 				else if(mRecordingMode == ReportingMode.PHILIPS)
 				{
-					((IRecordingSystem)mPhilipsRecorder).AcousticFeedback = mAcousticFeedback;
+					mPhilipsRecorder.AcousticFeedback = mAcousticFeedback;
 				}
 
 				// This dereferences mPeripheralControl without a check, so dictation must have
@@ -1447,7 +1445,7 @@ namespace Velneto.RISr2.ReportingController
 		{
 			if(reportingMode == ReportingMode.PHILIPS_SPEECH && mSpeechMagic != null)
 			{
-				if (((SystemConfiguration)GUIConfiguration.getInstance()).ReportingSMRegisterAdaptationAuto)
+				if (GUIConfiguration.getInstance().ReportingSMRegisterAdaptationAuto)
 				{
 					mSpeechMagic.RegisterForAdaptation(mReportingFile.mAlias);
 				}
@@ -1502,8 +1500,8 @@ namespace Velneto.RISr2.ReportingController
                 // For approved or signed reports, the pedal is left active only while the report
                 // row is newly added and not yet saved. Without speech, a finished report
                 // otherwise deactivates the device.
-                if (aDSC.DSC.ppsDetail.PPS[0].STATUS_KEY == ((SystemConfiguration)GUIConfiguration.getInstance()).ApprovedStatusKey ||
-                    aDSC.DSC.ppsDetail.PPS[0].STATUS_KEY == ((SystemConfiguration)GUIConfiguration.getInstance()).SignLevel)
+                if (aDSC.DSC.ppsDetail.PPS[0].STATUS_KEY == GUIConfiguration.getInstance().ApprovedStatusKey ||
+                    aDSC.DSC.ppsDetail.PPS[0].STATUS_KEY == GUIConfiguration.getInstance().SignLevel)
                 {
                     if (mSpeechMagic == null && mPeripheralControl != null && ReportingModeHelper.ReportingConnectToSpeechMikeOnLoad())
                     {
@@ -1523,8 +1521,8 @@ namespace Velneto.RISr2.ReportingController
                 // When it holds, the voice commands are reset and every insertion source is
                 // disabled.
                 if (aDSC.DSC != null && aDSC.DSC.reportDetail != null && aDSC.DSC.reportDetail.REPORT.Count > 0 &&
-                    (aDSC.DSC.ppsDetail.PPS[0].STATUS_KEY == ((SystemConfiguration)GUIConfiguration.getInstance()).ApprovedStatusKey ||
-                    aDSC.DSC.ppsDetail.PPS[0].STATUS_KEY == ((SystemConfiguration)GUIConfiguration.getInstance()).SignLevel))
+                    (aDSC.DSC.ppsDetail.PPS[0].STATUS_KEY == GUIConfiguration.getInstance().ApprovedStatusKey ||
+                    aDSC.DSC.ppsDetail.PPS[0].STATUS_KEY == GUIConfiguration.getInstance().SignLevel))
                 {
                     if (mSpeechMagic != null)
                         mSpeechMagic.ResetVoiceCommands();
@@ -1566,15 +1564,15 @@ namespace Velneto.RISr2.ReportingController
 
                         if (aDSC.DSC.reportDetail != null && aDSC.DSC.reportDetail.REPORT.Count > 0 && aDSC.DSC.reportDetail.REPORT[0].FORMAT == "LEGACY.RTF")
                         {
-                            ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, ((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeLegacyReport);
+                            ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, GUIConfiguration.getInstance().DocumentTypeLegacyReport);
                         }
                         else if (aDSC.DSC.reportDetail != null && aDSC.DSC.reportDetail.REPORT.Count > 0 && aDSC.DSC.reportDetail.REPORT[0].FORMAT == "INBOUND_ORU.RTF")
                         {
-                            ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, ((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeInboundORUReport);
+                            ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, GUIConfiguration.getInstance().DocumentTypeInboundORUReport);
                         }
                         else
                         {
-                            ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, ((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeDiagnosticReport);
+                            ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, GUIConfiguration.getInstance().DocumentTypeDiagnosticReport);
                         }
                         ReportingHelper.getInstance().LoadGrammarForm();
 
@@ -1591,7 +1589,7 @@ namespace Velneto.RISr2.ReportingController
 
                     // An unregistered alias leaves mReportingFile pointing at the previous file,
                     // while the recorder and reporting system still switch to the new document.
-                    if (((string[])new List<string>(mReportingFiles.Keys).ToArray()).Contains(aAlias))
+                    if (mReportingFiles.ContainsKey(aAlias))
                     {
                         mReportingFile = mReportingFiles[aAlias];
                     }
@@ -1607,15 +1605,15 @@ namespace Velneto.RISr2.ReportingController
 
                     if (aDSC.DSC.reportDetail != null && aDSC.DSC.reportDetail.REPORT.Count > 0 && aDSC.DSC.reportDetail.REPORT[0].FORMAT == "LEGACY.RTF")
                     {
-                        ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, ((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeLegacyReport);
+                        ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, GUIConfiguration.getInstance().DocumentTypeLegacyReport);
                     }
                     else if (aDSC.DSC.reportDetail != null && aDSC.DSC.reportDetail.REPORT.Count > 0 && aDSC.DSC.reportDetail.REPORT[0].FORMAT == "INBOUND_ORU.RTF")
                     {
-                        ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, ((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeInboundORUReport);
+                        ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, GUIConfiguration.getInstance().DocumentTypeInboundORUReport);
                     }
                     else
                     {
-                        ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, ((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeDiagnosticReport);
+                        ReportingHelper.getInstance().RPTTemplateSelector.Populate(aDSC, GUIConfiguration.getInstance().DocumentTypeDiagnosticReport);
                     }
 
 
@@ -1784,7 +1782,7 @@ namespace Velneto.RISr2.ReportingController
 		{
 			if (ReportingHelper.getInstance().AutoText != null && ReportingHelper.getInstance().AutoText.mDSAutoTextAll != null)
 			{
-				if (lookups.Contains(ReportingHelper.getInstance().AutoText.mDSAutoTextAll.DataSetName.ToString().ToUpper()))
+				if (lookups.Contains(ReportingHelper.getInstance().AutoText.mDSAutoTextAll.DataSetName.ToUpper()))
 				{
 					if (mSpeechMagic != null) {
 						mSpeechMagic.ResetVoiceCommands();
@@ -1800,7 +1798,7 @@ namespace Velneto.RISr2.ReportingController
 
 			if (ReportingHelper.getInstance().StandardReport != null && ReportingHelper.getInstance().StandardReport.mDSStandardReportAll != null)
 			{
-				if (lookups.Contains(ReportingHelper.getInstance().StandardReport.mDSStandardReportAll.DataSetName.ToString().ToUpper()))
+				if (lookups.Contains(ReportingHelper.getInstance().StandardReport.mDSStandardReportAll.DataSetName.ToUpper()))
 				{
 					if (mSpeechMagic != null) {
 						mSpeechMagic.ResetVoiceCommands();
@@ -2213,7 +2211,7 @@ namespace Velneto.RISr2.ReportingController
 
 		private void DoStartAudioWizard(object sender, EventArgs e)
 		{
-			((IRecordingSystem)mSpeechMagic).StartAudioWizard();
+			mSpeechMagic.StartAudioWizard();
 		}
 
 		private void DoNextReport(object sender, EventArgs e)
@@ -2246,7 +2244,7 @@ namespace Velneto.RISr2.ReportingController
 			{
 				// Preferences are toggled only when someone listens to the event.
 				UserPreferenceContainer.getInstance().ShowReportHelper = !UserPreferenceContainer.getInstance().ShowReportHelper;
-				if (((SystemConfiguration)GUIConfiguration.getInstance()).getBoolean("SaveUserPreferencesWhenChanged", true))
+				if (GUIConfiguration.getInstance().getBoolean("SaveUserPreferencesWhenChanged", true))
 					UserPreferenceContainer.getInstance().saveUserPreferences(true);
 
 				ReportingHelperEvent(sender, e);
@@ -2387,7 +2385,7 @@ namespace Velneto.RISr2.ReportingController
 			IntEventHandler wOnWindingSpeedChanged = OnWindingSpeedChanged;
 			if(wOnWindingSpeedChanged != null)
 			{
-				wOnWindingSpeedChanged((int)value);
+				wOnWindingSpeedChanged(value);
 			}
 		}
 
@@ -2395,13 +2393,13 @@ namespace Velneto.RISr2.ReportingController
 		{
 			IntEventHandler wOnPlaybackSpeedChange = OnPlaybackSpeedChange;
 			if (wOnPlaybackSpeedChange != null)
-				wOnPlaybackSpeedChange((int)value);
+				wOnPlaybackSpeedChange(value);
 		}
         private void RecordingSystem_OnToneChange(short value)
 		{
 			IntEventHandler wOnToneChange = OnToneChange;
 			if (wOnToneChange != null)
-				wOnToneChange((int)value);
+				wOnToneChange(value);
 		}
 
 		private void RecordingSystem_ActivateDictationComplete(object sender, EventArgs e)
@@ -2437,7 +2435,7 @@ namespace Velneto.RISr2.ReportingController
 			// approved one) and no dictation, the requested mode is used. With dictation but no
 			// saved report, plain Philips dictation is used. Otherwise the existing dictation and
 			// recognition rows decide.
-			if ((aDSC.reportDetail == null || aDSC.reportDetail.REPORT.Count == 0 || aDSC.reportDetail.REPORT[0].REPORT_KEY == -1 || aDSC.ppsDetail.PPS[0].STATUS_KEY == ((SystemConfiguration) GUIConfiguration.getInstance()).ApprovedStatusKey) && aDSC.dictationDetail == null)
+			if ((aDSC.reportDetail == null || aDSC.reportDetail.REPORT.Count == 0 || aDSC.reportDetail.REPORT[0].REPORT_KEY == -1 || aDSC.ppsDetail.PPS[0].STATUS_KEY == GUIConfiguration.getInstance().ApprovedStatusKey) && aDSC.dictationDetail == null)
 			{
 				mRecordingMode = aRM;
 			}
@@ -2461,10 +2459,10 @@ namespace Velneto.RISr2.ReportingController
 					// A speech request falls back to plain dictation only when the status is
 					// neither the sign level nor approved, directly or through its core status.
 					// Signed and approved reports keep the requested mode.
-					if (aRM == ReportingMode.PHILIPS_SPEECH && aDSC.ppsDetail.PPS[0].STATUS_KEY != ((SystemConfiguration)GUIConfiguration.getInstance()).SignLevel && 
-						aDSC.ppsDetail.PPS[0].STATUS_KEY != ((SystemConfiguration)GUIConfiguration.getInstance()).ApprovedStatusKey &&
-						!IsCoreStatus(aDSC.ppsDetail.PPS[0].STATUS_KEY,(decimal)((SystemConfiguration) GUIConfiguration.getInstance()).SignLevel) &&
-						!IsCoreStatus(aDSC.ppsDetail.PPS[0].STATUS_KEY, (decimal)((SystemConfiguration) GUIConfiguration.getInstance()).ApprovedStatusKey))
+					if (aRM == ReportingMode.PHILIPS_SPEECH && aDSC.ppsDetail.PPS[0].STATUS_KEY != GUIConfiguration.getInstance().SignLevel && 
+						aDSC.ppsDetail.PPS[0].STATUS_KEY != GUIConfiguration.getInstance().ApprovedStatusKey &&
+						!IsCoreStatus(aDSC.ppsDetail.PPS[0].STATUS_KEY,GUIConfiguration.getInstance().SignLevel) &&
+						!IsCoreStatus(aDSC.ppsDetail.PPS[0].STATUS_KEY, GUIConfiguration.getInstance().ApprovedStatusKey))
 					{
 						GlobalEventHandler.getInstance().FireEvent("StatusBarUpdate", 
 							new StatusBarMessageArgs((int) r2Common.Code.StatusBarCode.NO_SPEECH_RECOGNITION, 
@@ -2521,7 +2519,7 @@ namespace Velneto.RISr2.ReportingController
 			}
 			else
 			{
-				strReportType = ((SystemConfiguration)GUIConfiguration.getInstance()).ReportingType;
+				strReportType = GUIConfiguration.getInstance().ReportingType;
 			}
 
 			// All four known formats share one factory. Any other format yields null, so callers
@@ -2695,7 +2693,7 @@ namespace Velneto.RISr2.ReportingController
                     // reports keep their stored MAP.
                     if (!(aDSC.reportDetail.REPORT[0].RowState == DataRowState.Unchanged))
                     {
-                        if (((SystemConfiguration)GUIConfiguration.getInstance()).ReportingSaveRTFInDocumentMap)
+                        if (GUIConfiguration.getInstance().ReportingSaveRTFInDocumentMap)
                             mReportingSystem.DocumentMap.RTFComplete = mReportingSystem.GetRTF();
 
                         aDSC.reportDetail.REPORT[0].MAP = mReportingSystem.DocumentMap.Serialize();
@@ -2758,8 +2756,8 @@ namespace Velneto.RISr2.ReportingController
 				string aAlias = mCurrentSoundRecorder.alias;
 				string aFile = mCurrentSoundRecorder.filename;
 
-				((IRecordingSystem)mSpeechMagic).close(aAlias);
-				((IRecordingSystem)mSpeechMagic).openNew(aFile, aAlias);
+				mSpeechMagic.close(aAlias);
+				mSpeechMagic.openNew(aFile, aAlias);
 
                 mSpeechMagic.ReportingSystem = mReportingSystem;
 				mSpeechMagic.RebuildNamedFieldGrammar();
