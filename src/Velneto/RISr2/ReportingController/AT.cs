@@ -65,21 +65,21 @@ namespace Velneto.RISr2.ReportingController
             try
             {
                 if (!(UserPreferenceContainer.getInstance().ShowReportHelper
-                        && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.OpenForm") == 0
+                        && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.OpenForm") == AuthLevelEnum.Permit
                         && UserPreferenceContainer.getInstance().ShowAT
-                        && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.Reporting.AutoText.OpenForm") == 0))
+                        && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.Reporting.AutoText.OpenForm") == AuthLevelEnum.Permit))
                     return;
 
                 bool personChanged = (mPersonKey != ReportingDirector.getInstance().PersonKey);
                 mPersonKey = ReportingDirector.getInstance().PersonKey;
                 // The code lists are compared ignoring order, so {3, 1} and {1, 3} count as
                 // unchanged and cause no rebuild.
-                bool studyCodeSChanged = !ListHelper.ScrambledEquals(mStudyCodeKeys, aStudyCodeKeys);
+                bool studyCodesChanged = !ListHelper.ScrambledEquals(mStudyCodeKeys, aStudyCodeKeys);
                 mStudyCodeKeys = aStudyCodeKeys;
                 // The new codes are stored in the fields before the rebuild, so the load methods
                 // called by BuildTreeNodes see them.
                 ReportingHelper.getInstance().StudyCodeKeys = aStudyCodeKeys;
-                if (personChanged || studyCodeSChanged)
+                if (personChanged || studyCodesChanged)
                 {
                     PerformanceLogger.Log("CD - PerformanceLog", "Thread ID: " + System.Threading.Thread.CurrentThread.ManagedThreadId + " AT BuildTreeNodes started");
                     System.Diagnostics.Stopwatch treeNodeStopwatch = new System.Diagnostics.Stopwatch();

@@ -78,9 +78,9 @@ namespace Velneto.RISr2.ReportingController
         public new void Refresh()
         {
             if (!(UserPreferenceContainer.getInstance().ShowReportHelper
-                    && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.OpenForm") == 0
+                    && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.OpenForm") == AuthLevelEnum.Permit
                     && UserPreferenceContainer.getInstance().ShowSections
-                    && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.Reporting.ReportingSelections.OpenForm") == 0))
+                    && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.Reporting.ReportingSelections.OpenForm") == AuthLevelEnum.Permit))
                 return;
 
             documentMapViewer1.Wp = ReportingDirector.getInstance().ReportingSystem;
@@ -121,7 +121,7 @@ namespace Velneto.RISr2.ReportingController
         /// Forwards to the viewer to move to the first user input field; the flag sets whether jump
         /// fields count.
         /// </summary>
-        internal void MovetoMoveToFirstUserInput(bool aConsiderJumpFields)
+        internal void MoveToFirstUserInput(bool aConsiderJumpFields)
         {
             documentMapViewer1.MoveToFirstUserInputField(aConsiderJumpFields);
         }

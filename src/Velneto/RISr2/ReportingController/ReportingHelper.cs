@@ -337,7 +337,7 @@ namespace Velneto.RISr2.ReportingController
 
         public void MoveToFirstUserInput(Boolean aConsiderJumpFields)
         {
-            rptSections1.MovetoMoveToFirstUserInput(aConsiderJumpFields);
+            rptSections1.MoveToFirstUserInput(aConsiderJumpFields);
         }
 
         public DocumentMapViewer DocumentMapViewer
@@ -689,7 +689,7 @@ namespace Velneto.RISr2.ReportingController
 
             bool ShowRS = !DesignTime.Check && UserPreferenceContainer.getInstance().ShowSections && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.Reporting.ReportingSelections.OpenForm") == AuthLevelEnum.Write;
             bool ShowAT = !DesignTime.Check && UserPreferenceContainer.getInstance().ShowAT && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.Reporting.AutoText.OpenForm") == AuthLevelEnum.Write;
-            bool ShowSA = !DesignTime.Check && UserPreferenceContainer.getInstance().ShowSA && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.Reporting.StandardAnswers.OpenForm") == AuthLevelEnum.Write; ;
+            bool ShowSA = !DesignTime.Check && UserPreferenceContainer.getInstance().ShowSA && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.Reporting.StandardAnswers.OpenForm") == AuthLevelEnum.Write;
             bool ShowTemplate = !DesignTime.Check && UserPreferenceContainer.getInstance().ShowTemplates && AuthorizationManager.GetAuthLevelCurrentUser("UI.PPS.ReportingHelper.Reporting.ReportingSelections.OpenForm") == AuthLevelEnum.Write;
 
             // The number of controls resizable is given by the number of controls which are both Visible (according to resources) and Expanded
@@ -825,7 +825,7 @@ namespace Velneto.RISr2.ReportingController
                 return;
             ArrayList arrControls = new ArrayList();
 
-            foreach (IDisposable ctrl in (IList)lstControls)
+            foreach (IDisposable ctrl in lstControls)
             {
                 arrControls.Add(ctrl);
             }
