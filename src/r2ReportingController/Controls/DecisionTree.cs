@@ -31,7 +31,7 @@ namespace r2ReportingController.Controls
 		/// Created only by DecisionTree_Load, and only when both report-helper preferences are on
 		/// and the control is not in design mode. Until then it is null.
 		/// </summary>
-		private NormalDecisionTreeMngr m = null;
+		private NormalDecisionTreeMngr mDecisionTreeMngr = null;
 		/// <summary>
 		/// Set when Populate is called while the control is hidden. VisibleChanged then repeats the
 		/// populate with the keys saved in ReportingHelper.
@@ -74,14 +74,14 @@ namespace r2ReportingController.Controls
 		{
 			// Handlers are taken off the manager's tree before disposing it. This runs even when
 			// disposing is false.
-			if (this.m != null)
+			if (this.mDecisionTreeMngr != null)
 			{
-				this.m.msDecisionTree.MouseDoubleClick -= new System.Windows.Forms.MouseEventHandler(this.msDecisionTree_MouseDoubleClick);
-				this.m.msDecisionTree.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(this.msDecisionTree_KeyPress);
+				this.mDecisionTreeMngr.msDecisionTree.MouseDoubleClick -= new System.Windows.Forms.MouseEventHandler(this.msDecisionTree_MouseDoubleClick);
+				this.mDecisionTreeMngr.msDecisionTree.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(this.msDecisionTree_KeyPress);
 				this.contextMenuGUI.Opening -= new CancelEventHandler(this.contextMenuGUI_Opening);
 
-				this.m.Dispose();
-				this.m = null;
+				this.mDecisionTreeMngr.Dispose();
+				this.mDecisionTreeMngr = null;
 			}
 
 			if (disposing && (components != null))
@@ -98,13 +98,13 @@ namespace r2ReportingController.Controls
 		{
 			this.insertToolStripMenuItem.Enabled = false;
 
-			if ((this.m.msDecisionTree.SelectedNode != null) && (this.m.msDecisionTree.SelectedNode.Tag != null))
+			if ((this.mDecisionTreeMngr.msDecisionTree.SelectedNode != null) && (this.mDecisionTreeMngr.msDecisionTree.SelectedNode.Tag != null))
 			{
 				this.insertToolStripMenuItem.Enabled = true;
 			}
 		}
 
-		private void m_DoubleClick(object sender, EventArgs e)
+		private void mDecisionTreeMngr_DoubleClick(object sender, EventArgs e)
 		{
 			InsertNormal();
 		}
@@ -136,7 +136,7 @@ namespace r2ReportingController.Controls
 
                 if (Visible)
                 {
-                    if (m == null)
+                    if (mDecisionTreeMngr == null)
                     {
                         // Load may not have run yet, for example when the control starts out
                         // hidden. This builds the manager on first use.
@@ -151,11 +151,11 @@ namespace r2ReportingController.Controls
                     // later deferred populate uses the newest set.
                     ReportingHelper.getInstance().StudyCodeKeys = aStudyCodeKeys;
                     if (studyCodeChanged)
-                        m.populateNodes(aStudyCodeKeys);
+                        mDecisionTreeMngr.populateNodes(aStudyCodeKeys);
                     mPendingPopulate = false;
 
                     // bring the "no data" label to the front if no nodes are present
-                    if (m.msDecisionTree.Nodes.Count == 0)
+                    if (mDecisionTreeMngr.msDecisionTree.Nodes.Count == 0)
                     {
                         label1.BringToFront();
                         label1.Visible = true;
@@ -192,7 +192,7 @@ namespace r2ReportingController.Controls
 		{
 			// A node with a null Tag is not an insertable normal. The Tag's text is what gets
 			// inserted.
-			if ((m.msDecisionTree.SelectedNode != null) && (m.msDecisionTree.SelectedNode.Tag != null))
+			if ((mDecisionTreeMngr.msDecisionTree.SelectedNode != null) && (mDecisionTreeMngr.msDecisionTree.SelectedNode.Tag != null))
 			{
 				if (ReportingDirector.getInstance().ReportingSystem != null)
 				{
@@ -203,7 +203,7 @@ namespace r2ReportingController.Controls
 					}
 					else
 					{
-						ReportingDirector.getInstance().InsertNormal(m.msDecisionTree.SelectedNode.Tag.ToString());
+						ReportingDirector.getInstance().InsertNormal(mDecisionTreeMngr.msDecisionTree.SelectedNode.Tag.ToString());
 					}
 				}
 				else
@@ -216,7 +216,7 @@ namespace r2ReportingController.Controls
 		private void DecisionTree_Load(object sender, EventArgs e)
 		{
 			// Populate may have built the manager before the first Load.
-			if (m != null || !UserPreferenceContainer.getInstance().ShowReportHelper || !UserPreferenceContainer.getInstance().ShowDecisionTree)
+			if (mDecisionTreeMngr != null || !UserPreferenceContainer.getInstance().ShowReportHelper || !UserPreferenceContainer.getInstance().ShowDecisionTree)
 			{
 				return;
 			}
@@ -226,14 +226,14 @@ namespace r2ReportingController.Controls
 				return;
 			}
 
-			m = new NormalDecisionTreeMngr();
-			m.Reports_Load(this, null);
+			mDecisionTreeMngr = new NormalDecisionTreeMngr();
+			mDecisionTreeMngr.Reports_Load(this, null);
 
-			this.Controls.Add(this.m.msDecisionTree);
+			this.Controls.Add(this.mDecisionTreeMngr.msDecisionTree);
 
-			this.m.msDecisionTree.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.msDecisionTree_MouseDoubleClick);
-			this.m.msDecisionTree.ContextMenuStrip = contextMenuGUI;
-			this.m.msDecisionTree.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.msDecisionTree_KeyPress);
+			this.mDecisionTreeMngr.msDecisionTree.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.msDecisionTree_MouseDoubleClick);
+			this.mDecisionTreeMngr.msDecisionTree.ContextMenuStrip = contextMenuGUI;
+			this.mDecisionTreeMngr.msDecisionTree.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.msDecisionTree_KeyPress);
 			this.contextMenuGUI.Opening += new CancelEventHandler(this.contextMenuGUI_Opening);
 		}
 
