@@ -164,7 +164,7 @@ namespace r2ReportingController
                     Unprotect();
                     if (aFieldContentType == DocumentMap.FieldContentType.Image)
                     {
-                        asposeProxy.SetBookmarkImage((byte[])Image, bookMarkName, mDocument);
+                        asposeProxy.SetBookmarkImage(Image, bookMarkName, mDocument);
                     }
                     Protect();
                 }

@@ -50,8 +50,7 @@ namespace r2ReportingController.Controls {
 
             // The person key is compared before it is overwritten, so switching user forces a
             // rebuild even when the procedure keys are unchanged.
-            bool reload = false;
-            reload = mPersonKey != ReportingDirector.getInstance().PersonKey;
+            bool reload = mPersonKey != ReportingDirector.getInstance().PersonKey;
             mPersonKey = ReportingDirector.getInstance().PersonKey;
 
             // The comparison ignores order, so the same procedure keys in a different order do not
@@ -88,7 +87,7 @@ namespace r2ReportingController.Controls {
                     // FindByAUTO_TEXT_KEY returns null when the key is not in the table, so every
                     // personal link is expected to point at a loaded auto text row.
                     AUTO_TEXTRow row = mDSAutoTextAll.AUTO_TEXT.FindByAUTO_TEXT_KEY(personalRow.AUTO_TEXT_KEY);
-                    if (row.AUTO_TEXT_TYPE_KEY == (decimal)GUIConfiguration.getInstance().DocumentContentAutotext)
+                    if (row.AUTO_TEXT_TYPE_KEY == GUIConfiguration.getInstance().DocumentContentAutotext)
                     {
                         // The keys are joined into a comma list for the DataTable filter, for
                         // example keys 12 and 40 give "AUTO_TEXT_KEY = 7 and SPS_CODE_KEY in (12,
@@ -130,7 +129,7 @@ namespace r2ReportingController.Controls {
             foreach (AUTO_TEXT_X_PERSONRow personalRow in CurrentPersonATRows)
             {
                 AUTO_TEXTRow row = mDSAutoTextAll.AUTO_TEXT.FindByAUTO_TEXT_KEY(personalRow.AUTO_TEXT_KEY);
-                if (row.AUTO_TEXT_TYPE_KEY == (decimal)GUIConfiguration.getInstance().DocumentContentAutotext)
+                if (row.AUTO_TEXT_TYPE_KEY == GUIConfiguration.getInstance().DocumentContentAutotext)
                 {
                     // Personal texts linked to any procedure are left out here; they appear under
                     // the procedure list or the 'All' node instead.
@@ -155,7 +154,7 @@ namespace r2ReportingController.Controls {
             foreach (AUTO_TEXT_X_PERSONRow personalRow in CurrentPersonATRows)
             {
                 AUTO_TEXTRow row = mDSAutoTextAll.AUTO_TEXT.FindByAUTO_TEXT_KEY(personalRow.AUTO_TEXT_KEY);
-                if (row.AUTO_TEXT_TYPE_KEY == (decimal)GUIConfiguration.getInstance().DocumentContentAutotext)
+                if (row.AUTO_TEXT_TYPE_KEY == GUIConfiguration.getInstance().DocumentContentAutotext)
                 {
                     TreeNode node = null;
                     foreach (AUTO_TEXT_X_SPSRow spsRow in row.GetAUTO_TEXT_X_SPSRows())

@@ -87,7 +87,7 @@ namespace r2ReportingController.Controls
             }
             return 0;
           }
-          if ((int)fx.DocumentArea < (int)fy.DocumentArea)
+          if (fx.DocumentArea < fy.DocumentArea)
           {
             return -1;
           }
@@ -421,8 +421,8 @@ namespace r2ReportingController.Controls
     private void InitializeComponent()
     {
       components = new Container();
-		Infragistics.Win.UltraWinTree.Override @override = new Infragistics.Win.UltraWinTree.Override();
-		Infragistics.Win.Appearance appearance = new Infragistics.Win.Appearance();
+		Infragistics.Win.UltraWinTree.Override override1 = new Infragistics.Win.UltraWinTree.Override();
+		Infragistics.Win.Appearance appearance1 = new Infragistics.Win.Appearance();
 		Infragistics.Win.Appearance appearance2 = new Infragistics.Win.Appearance();
 		ComponentResourceManager resources = new ComponentResourceManager(typeof(DocumentMapViewer));
       tvFieldList = new UltraTree();
@@ -433,14 +433,14 @@ namespace r2ReportingController.Controls
       tvFieldList.LeftImagesSize = new Size(12, 12);
       tvFieldList.Location = new Point(0, 0);
       tvFieldList.Name = "tvFieldList";
-		appearance.BackColor = SystemColors.Highlight;
-		appearance.ForeColor = SystemColors.ActiveCaptionText;
-		@override.ActiveNodeAppearance = appearance;
+		appearance1.BackColor = SystemColors.Highlight;
+		appearance1.ForeColor = SystemColors.ActiveCaptionText;
+		override1.ActiveNodeAppearance = appearance1;
 		appearance2.BackColor = SystemColors.Highlight;
 		appearance2.ForeColor = SystemColors.ActiveCaptionText;
-		@override.SelectedNodeAppearance = appearance2;
-		@override.ShowExpansionIndicator = ShowExpansionIndicator.CheckOnExpand;
-      tvFieldList.Override = @override;
+		override1.SelectedNodeAppearance = appearance2;
+		override1.ShowExpansionIndicator = ShowExpansionIndicator.CheckOnExpand;
+      tvFieldList.Override = override1;
       tvFieldList.RightImagesSize = new Size(12, 12);
       tvFieldList.ShowRootLines = false;
       tvFieldList.Size = new Size(182, 150);

@@ -98,12 +98,9 @@ namespace r2ReportingController.Controls
 
                 if (mRightToLeft)
                 {
-                    if (mRightToLeft)
-                    {
-                        this.mSearchTree.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-                        this.mSearchTree.TreeView.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-                        this.mSearchTree.TreeView.RightToLeftLayout = true;
-                    }
+                    this.mSearchTree.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+                    this.mSearchTree.TreeView.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+                    this.mSearchTree.TreeView.RightToLeftLayout = true;
                 }
             }
         }

@@ -154,7 +154,7 @@ namespace Velneto.RISr2.ReportingController.Controls
       {
         // In autotext a jump point never needs the user input check. Outside the main shell, the
         // check applies only in standard report edit mode.
-        bool bIsJumpPoint = false; ;
+        bool bIsJumpPoint = false;
 
         //You must be in User Input Text Area in order to insert a Jump Point Field
         if ( this.ParentForm.Owner is MainShell )
@@ -256,7 +256,7 @@ namespace Velneto.RISr2.ReportingController.Controls
           cmbFieldType_SelectedIndexChanged( this, null );
           // For an internal field the field name is the data source entry itself, for example
           // "Body".
-          cmbDataSource.SelectedItem = ( (Field)(InternalField)wField ).Name;
+          cmbDataSource.SelectedItem = wField.Name;
           ToggleDataMappingValidity( true );
         }
         else if ( wField is JumpPointField )
