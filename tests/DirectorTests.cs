@@ -26,7 +26,7 @@ using WordProxyInf;
 using Xunit;
 using Mode = Velneto.RISr2.ReportingController.ReportingDirector.ReportingMode;
 
-/// <summary>The director as the host drives it: start-up, settings, the device, speech and temporary files (jobs 1, 2, 4, 5, 17).</summary>
+/// <summary>The director as the host drives it: start-up, settings, the device, speech and temporary files.</summary>
 public class DirectorTests : IDisposable
 {
     private readonly ReportingDirector mDirector = ReportingDirector.getInstance();

@@ -184,7 +184,7 @@ sealed class PanelSession : IDisposable
     }
 }
 
-/// <summary>Jobs 3 and 7: the helper panel as the director opens a report in it, and its layout.</summary>
+/// <summary>The helper panel as the director opens a report in it, and its layout.</summary>
 public class PanelHelperTests
 {
     [Fact]
@@ -336,7 +336,7 @@ public class PanelHelperTests
     }
 }
 
-/// <summary>Jobs 8 to 12: the AutoText, Standard Answers, search, decision tree and templates panels.</summary>
+/// <summary>The AutoText, Standard Answers, search, decision tree and templates panels.</summary>
 public class PanelListTests
 {
     [Fact]
@@ -573,7 +573,7 @@ public class PanelListTests
     }
 }
 
-/// <summary>Jobs 13 and 14: the report sections tree and the field editor.</summary>
+/// <summary>The report sections tree and the field editor.</summary>
 public class PanelFieldTests
 {
     static string[] Texts(UltraTree aTree)

@@ -10,7 +10,7 @@ using Velneto.RISr2.DataWindow.DataWindowBase;
 using Xunit;
 using W = DocumentFormat.OpenXml.Wordprocessing;
 
-/// <summary>Job 15: AsposeHelper, the printing system without Word, as its host drives it.</summary>
+/// <summary>AsposeHelper, the printing system without Word, as its host drives it.</summary>
 public class PrintingTests
 {
     /// <summary>A report docx in the temp folder: one paragraph "[&lt;id&gt;] " + bookmark START&lt;id&gt; around the text, per field.</summary>

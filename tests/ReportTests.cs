@@ -19,7 +19,7 @@ using WordProxyInf;
 using Xunit;
 using Mode = Velneto.RISr2.ReportingController.ReportingDirector.ReportingMode;
 
-/// <summary>Job 3: the recording system follows the report and dictation rows and the status.</summary>
+/// <summary>The recording system follows the report and dictation rows and the status.</summary>
 public class ReportRecordingModeTests
 {
     static readonly List<string> sStatusBar = new List<string>();
@@ -94,7 +94,7 @@ public class ReportRecordingModeTests
     }
 }
 
-/// <summary>Job 3: the reporting system by FORMAT, and the registered and cached file names.</summary>
+/// <summary>The reporting system by FORMAT, and the registered and cached file names.</summary>
 public class ReportFilesTests
 {
     [Fact]
@@ -137,7 +137,7 @@ public class ReportFilesTests
     }
 }
 
-/// <summary>Issue 4 and job 16: the lookup store, its change event and the panels it refreshes.</summary>
+/// <summary>The lookup store, its change event and the panels it refreshes.</summary>
 public class ReportDataStoreTests
 {
     [Fact]
@@ -237,7 +237,7 @@ public class ReportDataStoreTests
     }
 }
 
-/// <summary>Job 6: field navigation through the director on a report the test builds.</summary>
+/// <summary>Field navigation through the director on a report the test builds.</summary>
 public class ReportFieldNavigationTests : IDisposable
 {
     ReportingDirector mDirector;
