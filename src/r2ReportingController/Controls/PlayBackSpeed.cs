@@ -10,7 +10,7 @@ namespace r2ReportingController.Controls
 {
   public class PlayBackSpeed : UserControl, IComponents
   {
-    private Label tbTone;
+    private Label lblTone;
 
     private Label label1;
 
@@ -93,7 +93,7 @@ namespace r2ReportingController.Controls
     private void InitializeComponent()
     {
       components = new System.ComponentModel.Container();
-      tbTone = new System.Windows.Forms.Label();
+      lblTone = new System.Windows.Forms.Label();
       contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(components);
       resetToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       label1 = new System.Windows.Forms.Label();
@@ -108,17 +108,17 @@ namespace r2ReportingController.Controls
       panel2.SuspendLayout();
       SuspendLayout();
       // 
-      // tbTone
+      // lblTone
       // 
-      tbTone.AccessibleName = "UI";
-      tbTone.Anchor = System.Windows.Forms.AnchorStyles.Left;
-      tbTone.AutoSize = true;
-      tbTone.ContextMenuStrip = contextMenuStrip1;
-      tbTone.Location = new System.Drawing.Point(3, 25);
-      tbTone.Name = "tbTone";
-      tbTone.Size = new System.Drawing.Size(35, 13);
-      tbTone.TabIndex = 4;
-      tbTone.Text = "Tone:";
+      lblTone.AccessibleName = "UI";
+      lblTone.Anchor = System.Windows.Forms.AnchorStyles.Left;
+      lblTone.AutoSize = true;
+      lblTone.ContextMenuStrip = contextMenuStrip1;
+      lblTone.Location = new System.Drawing.Point(3, 25);
+      lblTone.Name = "lblTone";
+      lblTone.Size = new System.Drawing.Size(35, 13);
+      lblTone.TabIndex = 4;
+      lblTone.Text = "Tone:";
       // 
       // contextMenuStrip1
       // 
@@ -191,7 +191,7 @@ namespace r2ReportingController.Controls
       // 
       panel2.ContextMenuStrip = contextMenuStrip1;
       panel2.Controls.Add(label1);
-      panel2.Controls.Add(tbTone);
+      panel2.Controls.Add(lblTone);
       panel2.Dock = System.Windows.Forms.DockStyle.Left;
       panel2.Location = new System.Drawing.Point(0, 0);
       panel2.Name = "panel2";

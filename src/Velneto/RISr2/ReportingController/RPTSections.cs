@@ -23,7 +23,7 @@ namespace Velneto.RISr2.ReportingController
     {
         public delegate void EmptyEventHandler();
         private ContextMenuStrip contextMenuStrip1;
-        private ToolStripMenuItem newToolStripMenuItem;
+        private ToolStripMenuItem refreshToolStripMenuItem;
         #region Class Members
         private List<JumpPointField> mFieldList = new List<JumpPointField>();        
         private DocumentMapViewer documentMapViewer1;
@@ -156,7 +156,7 @@ namespace Velneto.RISr2.ReportingController
         {
             this.components = new System.ComponentModel.Container();
             this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.newToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.refreshToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.documentMapViewer1 = new r2ReportingController.Controls.DocumentMapViewer();
             this.contextMenuStrip1.SuspendLayout();
             this.SuspendLayout();
@@ -166,17 +166,17 @@ namespace Velneto.RISr2.ReportingController
             this.contextMenuStrip1.AccessibleName = "UI";
             this.contextMenuStrip1.BackColor = System.Drawing.Color.Transparent;
             this.contextMenuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.newToolStripMenuItem});
+            this.refreshToolStripMenuItem});
             this.contextMenuStrip1.Name = "contextMenuStrip1";
             this.contextMenuStrip1.RenderMode = System.Windows.Forms.ToolStripRenderMode.Professional;
             this.contextMenuStrip1.Size = new System.Drawing.Size(124, 26);
             // 
-            // newToolStripMenuItem
+            // refreshToolStripMenuItem
             // 
-            this.newToolStripMenuItem.Name = "newToolStripMenuItem";
-            this.newToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
-            this.newToolStripMenuItem.Text = "Refresh";
-            this.newToolStripMenuItem.Click += new System.EventHandler(this.refreshToolStripMenuItem_Click);
+            this.refreshToolStripMenuItem.Name = "refreshToolStripMenuItem";
+            this.refreshToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
+            this.refreshToolStripMenuItem.Text = "Refresh";
+            this.refreshToolStripMenuItem.Click += new System.EventHandler(this.refreshToolStripMenuItem_Click);
             // 
             // documentMapViewer1
             // 
